@@ -1,0 +1,14 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component; Start does nothing.
+/// </summary>
+public class O_Creator : MonoBehaviour
+{
+
+  void Start()
+  {
+
+  }
+
+}
