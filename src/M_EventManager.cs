@@ -1,5 +1,6 @@
 using UnityEngine;
 using NorvelixLibrary;
+using NorvelixLibrary.EventManager;
 
 public class M_EventManager : EventManager
 {

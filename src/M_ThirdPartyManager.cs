@@ -1,6 +1,7 @@
 using UnityEngine;
 using SA.Common.Pattern;
 using NorvelixLibrary;
+using EnumList = NorvelixLibrary.EnumList;
 
 public class M_ThirdPartyManager : MonoBehaviour
 {

@@ -1,0 +1,7 @@
+namespace NorvelixLibrary
+{
+	public interface IStateObject
+	{
+		void OnChangeState(State state);
+	}
+}

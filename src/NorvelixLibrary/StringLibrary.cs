@@ -1,0 +1,4 @@
+// Imported by the practice manager; it holds nothing the scripts use.
+namespace NorvelixLibrary.StringLibrary
+{
+}

@@ -1,0 +1,8 @@
+using NorvelixLibrary;
+
+namespace S.GameManager
+{
+	public class S_GameManager_Stage : State
+	{
+	}
+}
