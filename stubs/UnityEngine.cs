@@ -143,6 +143,16 @@ namespace UnityEngine
             return default(T);
         }
 
+        public T[] GetComponents<T>()
+        {
+            List<T> found = new List<T>();
+            foreach (Component c in components)
+            {
+                if (c is T t) found.Add(t);
+            }
+            return found.ToArray();
+        }
+
         public static GameObject Find(string name)
         {
             foreach (GameObject go in Engine.objects)
@@ -591,6 +601,13 @@ namespace UnityEngine
         public static string sceneName { get; private set; }
 
         public static IEnumerable<GameObject> Objects { get { return objects.ToArray(); } }
+
+        public static bool IsKept(GameObject go)
+        {
+            Transform root = go.transform;
+            while (root.parent != null) root = root.parent;
+            return root.gameObject.keep;
+        }
 
         public static void RegisterScene(string name, Action builder)
         {
