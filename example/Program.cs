@@ -125,6 +125,7 @@ public static class Host
             sb.Append(" fill=").Append(image.fillAmount.ToString("0.###", CultureInfo.InvariantCulture));
         }
         Graphic graphic = shown.GetComponent<Graphic>();
+        if (graphic != null && !graphic.enabled) sb.Append(" hidden");
         if (graphic != null) sb.Append(" alpha=").Append(graphic.color.a.ToString("0.###", CultureInfo.InvariantCulture));
         SpriteRenderer renderer = shown.GetComponent<SpriteRenderer>();
         if (renderer != null) sb.Append(" sprite=").Append(renderer.sprite == null ? "none" : renderer.sprite.name).Append(" alpha=").Append(renderer.color.a.ToString("0.###", CultureInfo.InvariantCulture));
