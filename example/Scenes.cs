@@ -204,7 +204,7 @@ public static class Scenes
     {
         BuildWorld();
         O_EnemyCreator creator = World("O_EnemyCreator", 0, 0, typeof(EZObjectPool), typeof(O_EnemyCreator)).GetComponent<O_EnemyCreator>();
-        Pool(creator.GetComponent<EZObjectPool>(), World("Enemy", 0, 0, typeof(SpriteRenderer)), 60);
+        Pool(creator.GetComponent<EZObjectPool>(), World("Enemy", 0, 0, typeof(SpriteRenderer)), 100);
         creator.attackEffectObject = World("attackEffect", 0, 0, typeof(SpriteRenderer));
         creator.pivot = GameObject.Find("CameraPivot").transform;
         creator.attackSprite = Blanks<Sprite>("attack", 3);

@@ -1,0 +1,168 @@
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+public class EndlessTests
+{
+    private static Session StartEndless(bool clearFirstStyle = false)
+    {
+        Session game = new Session();
+        M_DataManager.Instance.dbData.isClear[0] = clearFirstStyle;
+        game.Do("click ClickPage 0", "wait 0.5", "click ClickStartInfinity", "wait 1");
+        return game;
+    }
+
+    private static string ActiveLane()
+    {
+        for (int i = 0; i < SettingVar.keyBoxCount; i++)
+        {
+            if (GameObject.Find("Lane" + i) != null) return "Lane" + i;
+        }
+        return null;
+    }
+
+    private static int Force(Session game)
+    {
+        return int.Parse(game.Show("infinityInGameForceText", "text"));
+    }
+
+    private static void Hit(Session game, int times)
+    {
+        for (int i = 0; i < times; i++) Assert.Equal("", game.Do("tap " + ActiveLane(), "wait 0.1"));
+    }
+
+    private static void PlayToGameOver(Session game, int hits)
+    {
+        Hit(game, hits);
+        for (int i = 0; i < 600 && game.Show("gameOverPanel", "active") != "True"; i++) game.Wait(0.1f);
+        game.Wait(0.5f);
+    }
+
+    [Fact]
+    public void HitsScoreAndGameOverSavesForceAndBestAndSubmitsTheScore()
+    {
+        using (Session game = StartEndless())
+        {
+            Assert.Equal("Lane0", ActiveLane());
+            Hit(game, 5);
+            Assert.Equal(5, Force(game));
+            Assert.Equal("5 COMBO !", game.Show("infinityInGameComboText", "text"));
+            game.Wait(0.3f);
+            Assert.Equal(-5 * SettingVar.keyBoxHeightGap, float.Parse(game.Show("keyPanel", "position").Trim('(').Split(',')[1]));
+
+            // Well past the pool's 30 boxes, through a fever.
+            PlayToGameOver(game, 45);
+            Assert.Equal("50", game.Show("infinityClearForceText", "text"));
+            Assert.Equal(50, game.Data.force);
+            Assert.Equal(50, game.User.bestForce);
+            Assert.Contains("GameService: submit score 50 to leaderboard_score", game.Log);
+            Assert.Equal(2, Regex.Matches(game.Log, "Ad: banner shown").Count);
+            Assert.Equal("(1, 1, 1)", game.Show("gameOverBestText", "scale"));
+        }
+    }
+
+    [Fact]
+    public void AMissCostsGaugeAndCombo()
+    {
+        using (Session game = StartEndless())
+        {
+            Hit(game, 3);
+            float gauge = float.Parse(game.Show("gaugeFront", "fill"));
+            game.Do("tap InfinityKeyPanel");
+            Assert.InRange(float.Parse(game.Show("gaugeFront", "fill")), gauge - SettingVar.gaugeFalseSpeed - 0.01f, gauge - SettingVar.gaugeFalseSpeed + 0.001f);
+            Assert.Equal("hidden", Regex.Match(Host.Show("infinityInGameComboText"), "hidden").Value);
+            Assert.Equal(3, Force(game));
+            Hit(game, 1);
+            Assert.Equal("1 COMBO !", game.Show("infinityInGameComboText", "text"));
+        }
+    }
+
+    [Fact]
+    public void FeverComboHitsStartAFeverThatEnds()
+    {
+        using (Session game = StartEndless())
+        {
+            Hit(game, SettingVar.feverCombo - 1);
+            Assert.Equal("False", game.Show("FeverPowerImage", "active"));
+            Hit(game, 1);
+            game.Wait(1f);
+            Assert.Equal("True", game.Show("FeverPowerImage", "active"));
+            Assert.Equal(0f, game.X(ActiveLane()));
+
+            Hit(game, 3);
+            Assert.Equal(SettingVar.feverCombo + 3, Force(game));
+            game.Wait(6f);
+            Assert.Equal("(0, 0, 0)", game.Show("FeverPowerImage", "scale"));
+            string lane = ActiveLane();
+            Assert.Equal(SettingVar.keyBoxWidthGap * (lane[4] - '0'), game.X(lane));
+            Assert.Equal(1f, Time.timeScale);
+        }
+    }
+
+    [Fact]
+    public void ASuperKeyOfAClearedStylePlaysItsSuperMove()
+    {
+        using (Session game = StartEndless(true))
+        {
+            int before = -1;
+            for (int i = 0; i < 300 && Force(game) != before; i++)
+            {
+                before = Force(game);
+                game.Do("tap " + ActiveLane(), "wait 0.1");
+            }
+            Assert.Equal(before, Force(game));
+            game.Wait(0.3f);
+            Assert.Equal("martialSprite_0", game.Show("superMartialObject", "sprite"));
+            game.Wait(5f);
+            Assert.Equal(before + 7, Force(game));
+            Assert.Equal("False", game.Show("superMartialObject", "active"));
+        }
+    }
+
+    [Fact]
+    public void TheVideoRewardAddsTheScoreAgain()
+    {
+        using (Session game = StartEndless())
+        {
+            PlayToGameOver(game, 4);
+            game.Do("click ClickVideo", "wait 1");
+            Assert.Contains("Ad: rewarded video shown", game.Log);
+            Assert.Equal(8, game.Data.force);
+            Assert.Equal("Title", Engine.sceneName);
+            Assert.Equal(540f, game.X("infinityPanel"));
+            Assert.Equal("8", game.Show("nowForceText", "text"));
+        }
+    }
+
+    [Fact]
+    public void AfterGameOverCreditsShowAndGoTitleReturnsToTheEndlessPage()
+    {
+        using (Session game = StartEndless())
+        {
+            PlayToGameOver(game, 3);
+            game.Do("click ClickCreditActive true");
+            Assert.Equal("True", game.Show("creditPanel", "active"));
+            game.Do("click ClickCreditActive false");
+            Assert.Equal("False", game.Show("creditPanel", "active"));
+            game.Do("click ClickGoTitle", "wait 1");
+            Assert.Equal("Title", Engine.sceneName);
+            Assert.Equal(540f, game.X("infinityPanel"));
+            Assert.Equal("3", game.Show("nowForceText", "text"));
+            Assert.Equal("3", game.Show("infinityPanelBestForceText", "text"));
+        }
+    }
+
+    [Fact]
+    public void EscapeTogglesTheExitPopupInTheEndlessRun()
+    {
+        using (Session game = StartEndless())
+        {
+            game.Do("press Escape");
+            Assert.Equal("True", game.Show("exitPanel", "active"));
+            game.Do("click ClickExitYes", "wait 0.3");
+            Assert.Equal("False", game.Show("exitPanel", "active"));
+            game.Do("press Escape", "click ClickExitNo");
+            Assert.True(Engine.quit);
+        }
+    }
+}
