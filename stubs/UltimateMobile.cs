@@ -73,7 +73,9 @@ public class UM_InAppPurchaseManager
 
     public static UM_InAppPurchaseManager Client { get { return client; } }
 
+#pragma warning disable 67 // the game listens; nothing here restores transactions
     public event Action<UM_BaseResult> OnRestoreFinished;
+#pragma warning restore 67
     public event Action<UM_PurchaseResult> OnPurchaseFinished;
 
     internal static void ResetStandIn()
