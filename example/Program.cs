@@ -1,6 +1,7 @@
 // The host's part that Unity plays in the real game: it builds the scenes, runs the frames and
 // passes on touches, button clicks and keys from typed commands.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
 using System.Text;
@@ -56,9 +57,22 @@ public static class Host
         return result;
     }
 
+    // Buttons the scripts turn on and off by force: a click does nothing while one is off.
+    private static readonly Dictionary<string, string> buttonOf = new Dictionary<string, string>
+    {
+        { "ClickUpgrade", "upgradeButton" },
+        { "ClickOpenMartialYes", "openForceImage" },
+    };
+
     // A UI button: the scene's own components first, then the kept managers.
     private static string Click(string method, string argument)
     {
+        string buttonName;
+        if (buttonOf.TryGetValue(method, out buttonName))
+        {
+            GameObject button = GameObject.Find(buttonName);
+            if (button != null && !button.GetComponent<Button>().interactable) return buttonName + " is not interactable\n";
+        }
         for (int pass = 0; pass < 2; pass++)
         {
             foreach (GameObject go in Engine.Objects)

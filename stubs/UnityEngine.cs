@@ -295,13 +295,11 @@ namespace UnityEngine
         // Only the angle around z is kept, which is all a 2D game turns.
         public Vector3 right
         {
-            get { float a = eulerAngles.z * Mathf.Deg2Rad; return new Vector3((float)Math.Cos(a), (float)Math.Sin(a), 0); }
             set { eulerAngles = new Vector3(0, 0, (float)Math.Atan2(value.y, value.x) * Mathf.Rad2Deg); }
         }
 
         public Vector3 up
         {
-            get { float a = eulerAngles.z * Mathf.Deg2Rad; return new Vector3(-(float)Math.Sin(a), (float)Math.Cos(a), 0); }
             set { eulerAngles = new Vector3(0, 0, (float)Math.Atan2(-value.x, value.y) * Mathf.Rad2Deg); }
         }
 
@@ -564,10 +562,10 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public bool mute;
-        public bool isPlaying { get; private set; }
 
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        // No sound device here: playing is not heard.
+        public void Play() { }
+        public void Stop() { }
         public void PlayOneShot(AudioClip clip) { }
     }
 

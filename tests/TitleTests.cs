@@ -91,6 +91,8 @@ public class TitleTests
             Assert.Equal("100", game.Show("openForceText", "text"));
             Assert.Equal("$0.99", game.Show("openMoneyText", "text"));
             Assert.Equal("False", game.Show("openForceImage", "interactable"));
+            Assert.Equal("openForceImage is not interactable\n", game.Do("click ClickOpenMartialYes"));
+            Assert.False(game.Data.isOpen[1]);
             game.Do("click ClickOpenMartialNo", "wait 0.3");
             Assert.Equal("False", game.Show("openPanel", "active"));
 
@@ -126,6 +128,8 @@ public class TitleTests
             game.Do("click ClickUpgrade");
             Assert.Equal(10, game.Data.force);
             Assert.Equal("False", game.Show("upgradeButton", "interactable"));
+            Assert.Equal("upgradeButton is not interactable\n", game.Do("click ClickUpgrade"));
+            Assert.Equal(3, game.Data.forceLevel);
 
             // At the cap of 5 the force is no use until a style is cleared.
             M_DataManager.Instance.dbData.forceLevel = 5;
