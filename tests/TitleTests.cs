@@ -259,7 +259,7 @@ public class TitleTests
     }
 
     [Fact]
-    public void EmptySaveFilesStartANewSave()
+    public void EmptySaveFilesStartANewSaveAndSavesAreReadBack()
     {
         using (Session game = new Session(folder =>
         {
@@ -271,6 +271,16 @@ public class TitleTests
             Assert.Equal(1, game.Data.forceLevel);
             Assert.False(game.User.isBuyNoAds);
             Assert.Equal("True", game.Show("noAdsButton", "active"));
+
+            // What the events save is what the next start reads.
+            M_DataManager.DBData data = game.Data;
+            data.force = 77;
+            M_EventManager.Instance.PostNotification(NorvelixLibrary.EnumList.EVENT_TYPE.DATA_SAVE, M_GameManager.Instance, data);
+            M_EventManager.Instance.PostNotification(NorvelixLibrary.EnumList.EVENT_TYPE.BUY_NO_ADS, M_GameManager.Instance, true);
+            game.Restart();
+            game.Do("click ClickPage 0", "wait 0.5");
+            Assert.Equal("77", game.Show("nowForceText", "text"));
+            Assert.Equal("False", game.Show("noAdsButton", "active"));
         }
     }
 }
