@@ -49,7 +49,7 @@ public static class Host
                 Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
                 break;
             case "show":
-                return Show(words[1]);
+                return Show(string.Join(" ", words, 1, words.Length - 1));
             default:
                 return "unknown command: " + words[0] + "\n";
         }
@@ -57,22 +57,91 @@ public static class Host
         return result;
     }
 
-    // Buttons the scripts turn on and off by force: a click does nothing while one is off.
-    private static readonly Dictionary<string, string> buttonOf = new Dictionary<string, string>
+    // The panels that lie over the play area, lowest first: each takes every touch and click that
+    // does not reach something on it or on a panel above it.
+    private static readonly string[] panels = { "gameControlPanel", "gameOverPanel", "exitPanel" };
+
+    // The button that carries each method whose button the scripts show, hide, scale, slide or
+    // turn off, by method or by method and argument; {0} is the argument and {1} the chosen
+    // stage group, whose start button starts the practice. Any one of several will do.
+    private static readonly Dictionary<string, string[]> buttonOf = new Dictionary<string, string[]>
     {
-        { "ClickUpgrade", "upgradeButton" },
-        { "ClickOpenMartialYes", "openForceImage" },
+        { "ClickPage 0", new[] { "titleInfinityButton" } },
+        { "ClickPage 1", new[] { "titleButton", "martialPanelBackButton" } },
+        { "ClickPage 2", new[] { "titlePracticeButton", "levelPanelBackButton" } },
+        { "ClickMute", new[] { "muteButton" } },
+        { "ClickLeaderBoard", new[] { "leaderBoardButton" } },
+        { "ClickAcheivement", new[] { "achievementButton" } },
+        { "ClickFaceBook", new[] { "facebookButton" } },
+        { "ClickRate", new[] { "rateButton" } },
+        { "ClickBuyNoAds", new[] { "noAdsButton" } },
+        { "ClickRestore", new[] { "restoreButton" } },
+        { "ClickShare", new[] { "shareButton" } },
+        { "ClickUpgrade", new[] { "upgradeButton" } },
+        { "ClickStartInfinity", new[] { "infinityStartButton" } },
+        { "ClickSelectMartial", new[] { "martial{0}" } },
+        { "ClickOpenMartialYes", new[] { "openForceImage" } },
+        { "ClickOpenMartialYesInApp", new[] { "openMoneyImage" } },
+        { "ClickOpenMartialNo", new[] { "openNoButton" } },
+        { "ClickSelectFirstLevel", new[] { "practiceStart{0}" } },
+        { "ClickSelectSecondLevel", new[] { "level0_{0}", "level1_{0}", "level2_{0}", "level3_{0}", "level4_{0}" } },
+        { "ClickStartPractice", new[] { "practiceStart{1}" } },
+        { "ClickExitYes", new[] { "exitYesButton" } },
+        { "ClickExitNo", new[] { "exitNoButton" } },
+        { "ClickRateYes", new[] { "rateYesButton" } },
+        { "ClickRateNo", new[] { "rateNoButton" } },
+        { "ClickVideo", new[] { "videoButton" } },
+        { "ClickGoTitle", new[] { "goTitleButton" } },
+        { "ClickCreditActive True", new[] { "creditButton" } },
+        { "ClickCreditActive False", new[] { "creditPanel" } },
     };
 
-    // A UI button: the scene's own components first, then the kept managers.
+    // The panel that takes a touch or click on this object (null: none lies over it).
+    private static string Cover(GameObject target)
+    {
+        int layer = -1;
+        for (Transform t = target == null ? null : target.transform; t != null; t = t.parent)
+        {
+            layer = Math.Max(layer, Array.IndexOf(panels, t.gameObject.name));
+        }
+        for (int i = panels.Length - 1; i > layer; i--)
+        {
+            if (GameObject.Find(panels[i]) != null) return panels[i];
+        }
+        return null;
+    }
+
+    // Why a player cannot press the button of that name now, or null when it can be pressed.
+    private static string CannotPress(string name)
+    {
+        GameObject button = GameObject.Find(name);
+        if (button == null) return name + " is not active";
+        for (Transform t = button.transform; t != null; t = t.parent)
+        {
+            if (t.localScale.x == 0 || t.localScale.y == 0) return name + " is scaled to 0";
+        }
+        Vector3 at = button.transform.position;
+        if (at.x < 0 || at.x > Screen.width || at.y < 0 || at.y > Screen.height) return name + " is off screen";
+        Button part = button.GetComponent<Button>();
+        if (part != null && !part.interactable) return name + " is not interactable";
+        string panel = Cover(button);
+        return panel == null ? null : name + " lies under " + panel;
+    }
+
+    // The argument as the method takes it, or null when it is missing or of another type.
+    private static object Argument(Type type, string argument)
+    {
+        int number;
+        bool flag;
+        if (type == typeof(int) && int.TryParse(argument, NumberStyles.Integer, CultureInfo.InvariantCulture, out number)) return number;
+        if (type == typeof(bool) && bool.TryParse(argument, out flag)) return flag;
+        return null;
+    }
+
+    // A UI button: the scene's own components first, then the kept managers. The click goes
+    // through the method's button, and only while a player could press it.
     private static string Click(string method, string argument)
     {
-        string buttonName;
-        if (buttonOf.TryGetValue(method, out buttonName))
-        {
-            GameObject button = GameObject.Find(buttonName);
-            if (button != null && !button.GetComponent<Button>().interactable) return buttonName + " is not interactable\n";
-        }
         for (int pass = 0; pass < 2; pass++)
         {
             foreach (GameObject go in Engine.Objects)
@@ -83,7 +152,32 @@ public static class Host
                     MethodInfo m = mb.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public);
                     if (m == null) continue;
                     ParameterInfo[] parameters = m.GetParameters();
-                    object[] args = parameters.Length == 0 ? null : new[] { Convert.ChangeType(argument, parameters[0].ParameterType, CultureInfo.InvariantCulture) };
+                    if (parameters.Length > 1) return "no button does " + method + "\n";
+                    object[] args = null;
+                    if (parameters.Length == 1)
+                    {
+                        Type type = parameters[0].ParameterType;
+                        object value = Argument(type, argument);
+                        if (value == null) return method + " takes " + (type == typeof(bool) ? "true or false" : type == typeof(int) ? "a whole number" : "a " + type.Name) + "\n";
+                        args = new[] { value };
+                    }
+                    string[] buttons;
+                    if (!buttonOf.TryGetValue(args == null ? method : method + " " + args[0], out buttons) && !buttonOf.TryGetValue(method, out buttons))
+                    {
+                        string panel = Cover(null);
+                        if (panel != null) return method + ": its button lies under " + panel + "\n";
+                    }
+                    else
+                    {
+                        List<string> reasons = new List<string>();
+                        foreach (string name in buttons)
+                        {
+                            string reason = CannotPress(string.Format(name, args == null ? null : args[0], M_GameManager.Instance == null ? 0 : M_GameManager.Instance.nowFirstLevel));
+                            if (reason == null) { reasons.Clear(); break; }
+                            reasons.Add(reason);
+                        }
+                        if (reasons.Count > 0) return string.Join("; ", reasons) + "\n";
+                    }
                     m.Invoke(mb, args);
                     return "";
                 }
@@ -92,7 +186,8 @@ public static class Host
         return "no button does " + method + "\n";
     }
 
-    // A touch goes to the nearest enabled pointer-down handler on the object or its parents.
+    // A touch goes to the nearest enabled pointer-down handler on the object or its parents,
+    // unless a panel lies over it.
     private static string Tap(string name)
     {
         bool found = false;
@@ -100,6 +195,8 @@ public static class Host
         {
             if (go.name != name || !go.activeInHierarchy) continue;
             found = true;
+            string panel = Cover(go);
+            if (panel != null) return panel + " takes the touch\n";
             for (Transform t = go.transform; t != null; t = t.parent)
             {
                 foreach (IPointerDownHandler handler in t.gameObject.GetComponents<IPointerDownHandler>())

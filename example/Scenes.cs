@@ -48,7 +48,52 @@ public static class Scenes
         for (int i = 0; i < count; i++) Make(prefix + i, parent.transform, types);
     }
 
-    // Gives every public field still empty an object, component, sprite or array named after it.
+    private static void Buttons(Transform parent, params string[] names)
+    {
+        foreach (string name in names) Make(name, parent, typeof(Image), typeof(Button));
+    }
+
+    // The scene's object of that name built so far, or null.
+    private static GameObject Built(string name)
+    {
+        foreach (GameObject go in Engine.Objects)
+        {
+            if (go.name == name && !Engine.IsKept(go)) return go;
+        }
+        return null;
+    }
+
+    // Puts the named objects under the named parent, where they move, show and scale with it.
+    private static void Nest(string parent, params string[] children)
+    {
+        foreach (string child in children) Built(child).transform.SetParent(Built(parent).transform);
+    }
+
+    // A dimmer panel that the scripts fade in (it starts clear), with the popup on it that they
+    // scale in x to open it (it starts at 0), and the popup's buttons.
+    private static void Popup(Transform parent, string panel, string popUp, params string[] buttons)
+    {
+        GameObject dimmer = Make(panel, parent, typeof(Image));
+        dimmer.GetComponent<Image>().color = new Color(1, 1, 1, 0);
+        GameObject box = Make(popUp, dimmer.transform, typeof(Image));
+        box.transform.localScale = new Vector3(0, 1, 1);
+        Buttons(box.transform, buttons);
+    }
+
+    // The scene-change cover over the middle of the screen, and its pivot off the left edge.
+    private static void SceneChange(Transform canvas)
+    {
+        Make("sceneChangePivot", canvas).transform.position = new Vector3(-Screen.width, Screen.height * 0.5f, 0);
+        Make("sceneChangePanel", canvas, typeof(Image)).transform.position = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0);
+    }
+
+    private static void HideChildren(GameObject parent)
+    {
+        for (int i = 0; i < parent.transform.childCount; i++) parent.transform.GetChild(i).localScale = Vector3.zero;
+    }
+
+    // Gives every public field still empty the object of its name built before, or else an
+    // object, component, sprite or array named after it.
     private static void Wire(Component script, Transform parent, int arraySize)
     {
         foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
@@ -56,7 +101,9 @@ public static class Scenes
             if (f.GetValue(script) != null) continue;
             Type t = f.FieldType;
             object value = null;
-            if (t == typeof(GameObject)) value = Make(f.Name, parent, typeof(Image));
+            GameObject built = Built(f.Name);
+            if (built != null) value = t == typeof(GameObject) ? built : (object)built.GetComponent(t);
+            else if (t == typeof(GameObject)) value = Make(f.Name, parent, typeof(Image));
             else if (t == typeof(RectTransform)) value = Make(f.Name, parent, typeof(Image)).transform;
             else if (t == typeof(Transform)) value = World(f.Name, 0, 0).transform;
             else if (t == typeof(Text) || t == typeof(Image) || t == typeof(AudioSource)) value = Make(f.Name, parent, t).GetComponent(t);
@@ -134,13 +181,14 @@ public static class Scenes
         Make("upgradeLabel", ui.upgradeButton.transform, typeof(Text));
         GameObject cost = Make("upgradeCost", ui.upgradeButton.transform, typeof(Text));
         Make("upgradeIcon", cost.transform, typeof(Image));
-        ui.openForceImage = Make("openForceImage", canvas.transform, typeof(Image), typeof(Button)).GetComponent<Image>();
         ui.godLevelImage = Make("godLevelImage", canvas.transform);
         Children(ui.godLevelImage, SettingVar.firstLevelCount, "godLevel", typeof(Text));
-        ui.sceneChangePivot = Make("sceneChangePivot", canvas.transform);
-        ui.sceneChangePivot.transform.position = new Vector3(-Screen.width, Screen.height * 0.5f, 0);
-        ui.sceneChangePanel = Make("sceneChangePanel", canvas.transform, typeof(Image)).transform as RectTransform;
-        ui.sceneChangePanel.position = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0);
+        SceneChange(canvas.transform);
+        Popup(canvas.transform, "openPanel", "openPopUp", "openForceImage", "openMoneyImage", "openNoButton");
+        Make("openForceText", Built("openForceImage").transform, typeof(Text));
+        Make("openMoneyText", Built("openMoneyImage").transform, typeof(Text));
+        Popup(canvas.transform, "exitPanel", "exitPopUp", "exitYesButton", "exitNoButton");
+        Popup(canvas.transform, "ratePanel", "ratePopUp", "rateYesButton", "rateNoButton");
         Wire(ui, canvas.transform, styles);
 
         GameObject starts = Make("PracticeStartPanel", canvas.transform);
@@ -164,6 +212,14 @@ public static class Scenes
             Make("martialOpen" + i, button.transform, typeof(Image));
             Make("martialCost" + i, button.transform, typeof(Text));
         }
+
+        // Each page's widgets slide with it.
+        Nest("startPanel", "titlePracticeButton", "titleInfinityButton", "noAdsButton", "restoreButton");
+        Nest("infinityPanel", "titleButton", "infinityStartButton", "upgradeButton", "shareButton", "levelNoticePanel", "bestNoticePanel",
+            "nowForceText", "levelText", "upgradeNowForceText", "infinityPanelBestForceText", "moreTrainingImage", "InfinityCollectionPanel");
+        Nest("martialPanel", "martialPanelBackButton", "martialPanelForceText", "MartialButtonPanel");
+        Nest("levelPanel", "levelPanelBackButton", "selectMartialName", "collectionItemImage", "collectionItemLockImage", "collectionStarText",
+            "godLevelImage", "PracticeStartPanel", "AllLevelPanel");
     }
 
     private static void Pool(EZObjectPool pool, GameObject template, int size)
@@ -171,6 +227,7 @@ public static class Scenes
         template.SetActive(false);
         pool.Template = template;
         pool.PoolSize = size;
+        pool.AutoResize = true;
     }
 
     // The key box: a full-width row that takes a wrong touch, and the key itself; the judging
@@ -197,7 +254,14 @@ public static class Scenes
         Children(ui.starPanel, 3, "star", typeof(Image));
         ui.starPanel2 = Make("starPanel2", canvas.transform);
         Children(ui.starPanel2, 2, "beat", typeof(Image));
+        HideChildren(ui.starPanel);
+        HideChildren(ui.starPanel2);
+        SceneChange(canvas.transform);
+        Popup(canvas.transform, "exitPanel", "exitPopUp", "exitYesButton", "exitNoButton");
         Wire(ui, canvas.transform, SettingVar.keyBoxCount);
+        ui.falseImage.transform.localScale = Vector3.zero;
+        ui.medalText.gameObject.SetActive(false);
+        ui.practiceInfinityImage.SetActive(false);
     }
 
     private static void BuildInfinityGame()
@@ -222,6 +286,16 @@ public static class Scenes
         }
         ui.superKeyBoxSprite = Blanks<Sprite>("superKeyBoxSprite", styles);
         ui.martialSprite = Blanks<Sprite>("martialSprite", styles);
+        SceneChange(canvas.transform);
+        Popup(canvas.transform, "exitPanel", "exitPopUp", "exitYesButton", "exitNoButton");
+        GameObject gameOver = Make("gameOverPanel", canvas.transform, typeof(Image));
+        gameOver.GetComponent<Image>().color = new Color(1, 1, 1, 0);
+        Buttons(gameOver.transform, "videoButton", "goTitleButton", "creditButton");
+        Make("creditPanel", gameOver.transform, typeof(Image));
+        Make("infinityClearForceText", gameOver.transform, typeof(Text));
+        Make("gameOverBestText", gameOver.transform, typeof(Image)).transform.localScale = Vector3.zero;
         Wire(ui, canvas.transform, SettingVar.keyBoxCount);
+        ui.falseImage.transform.localScale = Vector3.zero;
+        ui.superMartialObject.gameObject.SetActive(false);
     }
 }

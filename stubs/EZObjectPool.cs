@@ -1,4 +1,6 @@
-// Stand-in for the EZObjectPools plug-in: a pool of copies of a template object, made once.
+// Stand-in for the EZObjectPools plug-in: a pool of copies of a template object, made once; with
+// AutoResize, an empty pool makes one more copy.
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace EZObjectPools
@@ -7,36 +9,34 @@ namespace EZObjectPools
     {
         public GameObject Template;
         public int PoolSize;
+        public bool AutoResize;
 
-        private GameObject[] objects = new GameObject[0];
+        private readonly List<GameObject> objects = new List<GameObject>();
 
         // The copies are children of the pool, inactive until handed out.
         private void Awake()
         {
-            objects = new GameObject[PoolSize];
-            for (int i = 0; i < PoolSize; i++)
-            {
-                objects[i] = Instantiate(Template);
-                objects[i].name = Template.name;
-                objects[i].SetActive(false);
-                objects[i].transform.SetParent(transform);
-            }
+            for (int i = 0; i < PoolSize; i++) MakeCopy();
+        }
+
+        private GameObject MakeCopy()
+        {
+            GameObject copy = Instantiate(Template);
+            copy.name = Template.name;
+            copy.SetActive(false);
+            copy.transform.SetParent(transform);
+            objects.Add(copy);
+            return copy;
         }
 
         public bool TryGetNextObject(Vector3 position, Quaternion rotation, out GameObject obj)
         {
-            foreach (GameObject candidate in objects)
-            {
-                if (!candidate.activeSelf)
-                {
-                    candidate.transform.position = position;
-                    candidate.SetActive(true);
-                    obj = candidate;
-                    return true;
-                }
-            }
-            obj = null;
-            return false;
+            obj = objects.Find(candidate => !candidate.activeSelf);
+            if (obj == null && AutoResize) obj = MakeCopy();
+            if (obj == null) return false;
+            obj.transform.position = position;
+            obj.SetActive(true);
+            return true;
         }
     }
 }

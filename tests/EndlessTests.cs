@@ -26,9 +26,16 @@ public class EndlessTests
         return int.Parse(game.Show("infinityInGameForceText", "text"));
     }
 
+    // Hits the next lane, waiting while a panel takes the touch (a fever or super move playing).
     private static void Hit(Session game, int times)
     {
-        for (int i = 0; i < times; i++) Assert.Equal("", game.Do("tap " + ActiveLane(), "wait 0.1"));
+        for (int i = 0; i < times; i++)
+        {
+            string said = game.Do("tap " + ActiveLane());
+            for (int tries = 0; said == "gameControlPanel takes the touch\n" && tries < 100; tries++) said = game.Do("wait 0.1", "tap " + ActiveLane());
+            Assert.Equal("", said);
+            game.Wait(0.1f);
+        }
     }
 
     private static void PlayToGameOver(Session game, int hits)
@@ -108,7 +115,7 @@ public class EndlessTests
             for (int i = 0; i < 300 && Force(game) != before; i++)
             {
                 before = Force(game);
-                game.Do("tap " + ActiveLane(), "wait 0.1");
+                if (game.Do("tap " + ActiveLane(), "wait 0.1") != "") before = -1;
             }
             Assert.Equal(before, Force(game));
             game.Wait(0.3f);
@@ -124,8 +131,12 @@ public class EndlessTests
     {
         using (Session game = StartEndless())
         {
+            Assert.Equal("videoButton is not active\n", game.Do("click ClickVideo"));
             PlayToGameOver(game, 4);
-            game.Do("click ClickVideo", "wait 1");
+            Assert.Equal("gameOverPanel takes the touch\n", game.Do("tap " + ActiveLane()));
+            game.Do("click ClickVideo");
+            Assert.Equal("videoButton is not active\n", game.Do("click ClickVideo"));
+            game.Wait(1f);
             Assert.Contains("Ad: rewarded video shown", game.Log);
             Assert.Equal(8, game.Data.force);
             Assert.Equal("Title", Engine.sceneName);
@@ -159,6 +170,7 @@ public class EndlessTests
         {
             game.Do("press Escape");
             Assert.Equal("True", game.Show("exitPanel", "active"));
+            Assert.Equal("exitPanel takes the touch\n", game.Do("tap " + ActiveLane()));
             game.Do("click ClickExitYes", "wait 0.3");
             Assert.Equal("False", game.Show("exitPanel", "active"));
             game.Do("press Escape", "click ClickExitNo");

@@ -24,9 +24,10 @@ public class PracticeTests
         return taps;
     }
 
-    private static Session StartPractice(int group = 0)
+    private static Session StartPractice(int group = 0, System.Action<M_DataManager.DBData> save = null)
     {
         Session game = new Session();
+        save?.Invoke(M_DataManager.Instance.dbData);
         game.Do("click ClickPage 2", "wait 0.5", "click ClickSelectMartial 0", "wait 0.5", "click ClickSelectFirstLevel " + group, "click ClickStartPractice", "wait 1");
         return game;
     }
@@ -34,9 +35,14 @@ public class PracticeTests
     [Fact]
     public void ARunClearsEachStageThenTheStyleThenMedalRounds()
     {
-        using (Session game = StartPractice(4))
+        // Group 4 opens with the first stage of group 3; clearing the style takes every group's last.
+        using (Session game = StartPractice(4, data =>
         {
-            for (int group = 0; group < 4; group++) M_DataManager.Instance.dbData.isOpenLevel[0, group, 2] = true;
+            data.isOpenLevel[0, 3, 0] = true;
+            for (int group = 0; group < 4; group++) data.isOpenLevel[0, group, 2] = true;
+        }))
+        {
+            Assert.Equal("InGame", Engine.sceneName);
 
             Assert.Equal(SettingVar.keyLevelList[0][4].Length, TapStage(game));
             Assert.True(game.Data.isOpenLevel[0, 4, 0]);
@@ -59,7 +65,7 @@ public class PracticeTests
             game.Wait(8f);
             Assert.Equal("Title", Engine.sceneName);
             Assert.Equal(540f, game.X("levelPanel"));
-            Assert.Equal("7 / 15", game.Show("collectionStarText", "text"));
+            Assert.Equal("8 / 15", game.Show("collectionStarText", "text"));
             Assert.Equal("2", game.Show("godLevel4", "text"));
         }
     }
@@ -70,7 +76,9 @@ public class PracticeTests
         using (Session game = StartPractice())
         {
             Assert.Equal("nothing takes a touch on KeyBox\n", game.Do("tap KeyBox"));
-            game.Do("tap Key", "tap KeyBox", "wait 3");
+            game.Do("tap Key", "tap KeyBox");
+            Assert.Equal("gameControlPanel takes the touch\n", game.Do("tap KeyBox"));
+            game.Wait(3f);
             Assert.Equal("Title", Engine.sceneName);
             Assert.Equal(540f, game.X("levelPanel"));
             Assert.False(game.Data.isOpenLevel[0, 0, 0]);

@@ -64,7 +64,8 @@ public class TitleTests
     {
         using (Session game = new Session())
         {
-            game.Do("click ClickMute");
+            Assert.Equal("muteButton is scaled to 0\n", game.Do("click ClickMute"));
+            game.Do("click ClickHamButton", "wait 0.3", "click ClickMute");
             Assert.True(M_SoundManager.Instance.click.mute);
             Assert.False(M_SoundManager.Instance.BGM.mute);
             Assert.Equal("muteSprite", game.Show("muteButton", "sprite"));
@@ -74,7 +75,7 @@ public class TitleTests
             Assert.True(M_SoundManager.Instance.upgrade.mute);
             Assert.Equal("muteSprite", game.Show("muteButton", "sprite"));
 
-            game.Do("click ClickMute");
+            game.Do("click ClickHamButton", "wait 0.3", "click ClickMute");
             Assert.False(M_SoundManager.Instance.upgrade.mute);
             Assert.Equal("noMuteSprite", game.Show("muteButton", "sprite"));
             Assert.False(game.User.isEffectMute);
@@ -172,6 +173,7 @@ public class TitleTests
             Assert.Equal("0.4", game.Show("level0_2", "alpha"));
             Assert.Equal("0.1", game.Show("level1_1", "alpha"));
 
+            Assert.Equal("practiceStart3 is not interactable\n", game.Do("click ClickSelectFirstLevel 3"));
             game.Do("click ClickSelectFirstLevel 1", "click ClickSelectSecondLevel 2");
             Assert.Equal(1, M_GameManager.Instance.nowFirstLevel);
             Assert.Equal(2, M_GameManager.Instance.nowSecondLevel);
@@ -183,7 +185,7 @@ public class TitleTests
     {
         using (Session game = new Session())
         {
-            game.Do("click ClickPage 2", "wait 0.5", "click ClickBuyNoAds", "click ClickSelectMartial 3", "wait 0.3", "click ClickOpenMartialYesInApp", "click ClickRestore");
+            game.Do("click ClickBuyNoAds", "click ClickRestore", "click ClickPage 2", "wait 0.5", "click ClickSelectMartial 3", "wait 0.3", "click ClickOpenMartialYesInApp");
             Assert.Contains("Billing: purchase no_ads not paid", game.Log);
             Assert.Contains("Billing: purchase martial_3 not paid", game.Log);
             Assert.False(game.Data.isOpen[3]);
@@ -192,7 +194,7 @@ public class TitleTests
 
             UM_InAppPurchaseManager.Client.MarkPaidForTest("martial_3");
             UM_InAppPurchaseManager.Client.MarkPaidForTest("no_ads");
-            game.Do("click ClickSelectMartial 3", "wait 0.3", "click ClickOpenMartialYesInApp", "click ClickBuyNoAds");
+            game.Do("wait 0.3", "click ClickSelectMartial 3", "wait 0.3", "click ClickOpenMartialYesInApp", "wait 0.3", "click ClickPage 1", "wait 0.5", "click ClickBuyNoAds");
             Assert.True(game.Data.isOpen[3]);
             Assert.Equal("False", game.Show("martialLock3", "active"));
             Assert.True(game.User.isBuyNoAds);
@@ -210,7 +212,8 @@ public class TitleTests
     {
         using (Session game = new Session())
         {
-            game.Do("click ClickLeaderBoard", "click ClickAcheivement", "click ClickShare", "click ClickFaceBook", "click ClickRate");
+            game.Do("click ClickHamButton", "wait 0.3", "click ClickLeaderBoard", "click ClickAcheivement", "click ClickFaceBook", "click ClickRate");
+            game.Do("click ClickPage 0", "wait 0.5", "click ClickShare");
             Assert.Contains("GameService: show leaderboards", game.Log);
             Assert.Contains("GameService: show achievements", game.Log);
             Assert.Contains("Share: screenshot shared", game.Log);
@@ -251,7 +254,11 @@ public class TitleTests
             game.Restart();
             Assert.Equal("False", game.Show("ratePanel", "active"));
             Assert.Equal(SettingVar.rateCount + 1, game.User.isFirst);
+            Assert.Equal("rateYesButton is not active\n", game.Do("click ClickRateYes"));
 
+            // Saved one opening short of the count, the next start shows it again.
+            M_EventManager.Instance.PostNotification(NorvelixLibrary.EnumList.EVENT_TYPE.UPDATE_IS_FIRST, M_GameManager.Instance, SettingVar.rateCount - 1);
+            game.Restart();
             game.Do("click ClickRateYes");
             Assert.Contains("OpenURL market://details?id=com.percent.gosu", game.Log);
             Assert.True(Engine.quit);
