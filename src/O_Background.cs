@@ -23,8 +23,7 @@ public class O_Background : MonoBehaviour {
 
   private void InitEventListener()
   {
-    // SHAKE_CAMERA is handled in OnEvent but is never registered here, so OnShakeCamera only runs
-    // if another caller invokes OnEvent with it.
+    M_EventManager.Instance.AddListener(EVENT_TYPE.SHAKE_CAMERA, OnEvent);
     M_EventManager.Instance.AddListener(EVENT_TYPE.DO_SIZE, OnEvent);
     M_EventManager.Instance.AddListener(EVENT_TYPE.SHAKE_POSITION, OnEvent);
     M_EventManager.Instance.AddListener(EVENT_TYPE.FINISH_ANIMATION, OnEvent);

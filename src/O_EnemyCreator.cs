@@ -155,8 +155,10 @@ public class O_EnemyCreator : MonoBehaviour {
   {
     for(int i=0; i<feverEnemyList.Count; i++)
     {
-      // Each fever enemy flies back to its own spawn point; both lists share an index, so they
-      // must always be added to and cleared together.
+      // Each recorded enemy still out flies back to its own spawn point; one already back in the
+      // pool is left alone. Both lists share an index, so they must always be added to and
+      // cleared together.
+      if (!feverEnemyList[i].activeSelf) continue;
       feverEnemyList[i].transform.DOMove(feverEnemyPositionList[i], Random.Range(0.7f, 0.9f));
       StartCoroutine(UnactiveEnemyObject(feverEnemyList[i], 0.8f));
     }
@@ -269,7 +271,8 @@ public class O_EnemyCreator : MonoBehaviour {
 
     nowEnemyCreatePos = tmpCreatePos;
 
-    // Every spawn is recorded, not just fever spawns; the lists are emptied only when fever ends.
+    // Every spawn is recorded, not just fever spawns, so the lists also hold enemies already
+    // retired to the pool; they are emptied only when fever ends.
     feverEnemyList.Add(nowEnemyObject);
     feverEnemyPositionList.Add(nowEnemyCreatePos);
   }

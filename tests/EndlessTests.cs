@@ -54,6 +54,7 @@ public class EndlessTests
             Hit(game, 5);
             Assert.Equal(5, Force(game));
             Assert.Equal("5 COMBO !", game.Show("infinityInGameComboText", "text"));
+            Assert.NotEqual("(1, 1, 1)", game.Show("Background", "scale"));
             game.Wait(0.3f);
             Assert.Equal(-5 * SettingVar.keyBoxHeightGap, float.Parse(game.Show("keyPanel", "position").Trim('(').Split(',')[1]));
 
@@ -103,6 +104,14 @@ public class EndlessTests
             string lane = ActiveLane();
             Assert.Equal(SettingVar.keyBoxWidthGap * (lane[4] - '0'), game.X(lane));
             Assert.Equal(1f, Time.timeScale);
+
+            // After the fever the next enemy waits at the player, and the next hit knocks it back.
+            Assert.Equal("True", game.Show("Enemy", "active"));
+            Assert.Equal("(0, -3, -2.5)", game.Show("Enemy", "position"));
+            Hit(game, 1);
+            game.Wait(1.1f);
+            Assert.Equal("(0, -3, -2.5)", game.Show("Enemy", "position"));
+            Assert.Single(Engine.Objects, go => go.name == "Enemy" && go.activeInHierarchy);
         }
     }
 

@@ -76,7 +76,9 @@ public class PracticeTests
         using (Session game = StartPractice())
         {
             Assert.Equal("nothing takes a touch on KeyBox\n", game.Do("tap KeyBox"));
-            game.Do("tap Key", "tap KeyBox");
+            game.Do("tap Key", "wait 0.05");
+            Assert.NotEqual("(1, 1, 1)", game.Show("Background", "scale"));
+            game.Do("tap KeyBox");
             Assert.Equal("gameControlPanel takes the touch\n", game.Do("tap KeyBox"));
             game.Wait(3f);
             Assert.Equal("Title", Engine.sceneName);
