@@ -423,6 +423,12 @@ namespace UnityEngine
     {
         internal static System.Random source = new System.Random();
 
+        // Seeds the generator, so that what follows draws the same numbers every time.
+        public static void InitState(int seed)
+        {
+            source = new System.Random(seed);
+        }
+
         public static float Range(float min, float max)
         {
             return min + (float)source.NextDouble() * (max - min);
@@ -628,6 +634,7 @@ namespace UnityEngine
             keyDown = KeyCode.None;
             Time.timeScale = 1f;
             Time.deltaTime = 0;
+            Random.source = new System.Random();
             GoogleMobileAd.ResetStandIn();
             SupersonicEvents.ResetStandIn();
             UM_InAppPurchaseManager.ResetStandIn();

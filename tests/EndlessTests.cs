@@ -4,10 +4,11 @@ using Xunit;
 
 public class EndlessTests
 {
-    private static Session StartEndless(bool clearFirstStyle = false)
+    private static Session StartEndless(bool clearFirstStyle = false, int seed = 0)
     {
         Session game = new Session();
         M_DataManager.Instance.dbData.isClear[0] = clearFirstStyle;
+        if (seed != 0) Random.InitState(seed);
         game.Do("click ClickPage 0", "wait 0.5", "click ClickStartInfinity", "wait 1");
         return game;
     }
@@ -115,23 +116,47 @@ public class EndlessTests
         }
     }
 
+    private static int Count(string name, System.Func<GameObject, bool> which)
+    {
+        return System.Linq.Enumerable.Count(Engine.Objects, go => go.name == name && go.activeInHierarchy && which(go));
+    }
+
+    private static int HiddenKeys()
+    {
+        return Count("Key", go => go.GetComponent<UnityEngine.UI.Image>().color.a == 0);
+    }
+
     [Fact]
     public void ASuperKeyOfAClearedStylePlaysItsSuperMove()
     {
-        using (Session game = StartEndless(true))
+        // Seeded so that the opening keys hold a super key of the cleared style (the fifth).
+        using (Session game = StartEndless(true, 34))
         {
-            int before = -1;
-            for (int i = 0; i < 300 && Force(game) != before; i++)
-            {
-                before = Force(game);
-                if (game.Do("tap " + ActiveLane(), "wait 0.1") != "") before = -1;
-            }
-            Assert.Equal(before, Force(game));
-            game.Wait(0.3f);
+            Hit(game, 4);
+            Assert.Equal(4, Force(game));
+            Hit(game, 1);
+            game.Wait(0.2f);
+            Assert.Equal(4, Force(game));
             Assert.Equal("martialSprite_0", game.Show("superMartialObject", "sprite"));
-            game.Wait(5f);
-            Assert.Equal(before + 7, Force(game));
+            Assert.Equal(SettingVar.hideInSuperCount, HiddenKeys());
+            Assert.Equal("gameControlPanel takes the touch\n", game.Do("tap " + ActiveLane()));
+
+            // Each SUPER_PASS after the first sends one more enemy in and knocks it back.
+            int mostEnemies = 0;
+            for (int i = 0; i < 40; i++)
+            {
+                game.Wait(0.1f);
+                mostEnemies = System.Math.Max(mostEnemies, Count("Enemy", go => true));
+            }
+            Assert.InRange(mostEnemies, 3, 7);
+            Assert.Equal(4 + 7 + M_DataManager.Instance.dbData.forceLevel / 10, Force(game));
             Assert.Equal("False", game.Show("superMartialObject", "active"));
+            Assert.Equal(0, HiddenKeys());
+            game.Wait(1f);
+            Assert.Equal(1, Count("Enemy", go => true));
+            Assert.Equal("(0, -3, -2.5)", game.Show("Enemy", "position"));
+            Hit(game, 1);
+            Assert.Equal(4 + 7 + 1, Force(game));
         }
     }
 
