@@ -59,13 +59,17 @@ public static class Host
 
     // The panels that lie over the play area, lowest first: each takes every touch and click that
     // does not reach something on it or on a panel above it.
-    private static readonly string[] panels = { "gameControlPanel", "gameOverPanel", "exitPanel" };
+    private static readonly string[] panels = { "gameControlPanel", "gameOverPanel", "openPanel", "ratePanel", "exitPanel" };
 
     // The button that carries each method whose button the scripts show, hide, scale, slide or
     // turn off, by method or by method and argument; {0} is the argument and {1} the chosen
-    // stage group, whose start button starts the practice. Any one of several will do.
+    // stage group, whose start button starts the practice. Any one of several will do. The first
+    // three have a button that the scripts never hide: only the panels stop them.
     private static readonly Dictionary<string, string[]> buttonOf = new Dictionary<string, string[]>
     {
+        { "ClickHamButton", new string[0] },
+        { "ClickPage 3", new string[0] },
+        { "ClickAnimationTitle", new string[0] },
         { "ClickPage 0", new[] { "titleInfinityButton" } },
         { "ClickPage 1", new[] { "titleButton", "martialPanelBackButton" } },
         { "ClickPage 2", new[] { "titlePracticeButton", "levelPanelBackButton" } },
@@ -120,12 +124,27 @@ public static class Host
         {
             if (t.localScale.x == 0 || t.localScale.y == 0) return name + " is scaled to 0";
         }
-        Vector3 at = button.transform.position;
-        if (at.x < 0 || at.x > Screen.width || at.y < 0 || at.y > Screen.height) return name + " is off screen";
+        if (!OnScreen(button)) return name + " is off screen";
         Button part = button.GetComponent<Button>();
         if (part != null && !part.interactable) return name + " is not interactable";
         string panel = Cover(button);
         return panel == null ? null : name + " lies under " + panel;
+    }
+
+    private static bool OnScreen(GameObject go)
+    {
+        Vector3 at = go.transform.position;
+        return at.x >= 0 && at.x <= Screen.width && at.y >= 0 && at.y <= Screen.height;
+    }
+
+    // Whether a button carries the method, with some argument or none.
+    private static bool Carried(string method)
+    {
+        foreach (string key in buttonOf.Keys)
+        {
+            if (key == method || key.StartsWith(method + " ")) return true;
+        }
+        return false;
     }
 
     // The argument as the method takes it, or null when it is missing or of another type.
@@ -142,6 +161,8 @@ public static class Host
     // through the method's button, and only while a player could press it.
     private static string Click(string method, string argument)
     {
+        string call = argument == null ? method : method + " " + argument, none = "no button does " + call + "\n";
+        if (!Carried(method)) return none;
         for (int pass = 0; pass < 2; pass++)
         {
             foreach (GameObject go in Engine.Objects)
@@ -152,7 +173,7 @@ public static class Host
                     MethodInfo m = mb.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public);
                     if (m == null) continue;
                     ParameterInfo[] parameters = m.GetParameters();
-                    if (parameters.Length > 1) return "no button does " + method + "\n";
+                    if (parameters.Length > 1) return none;
                     object[] args = null;
                     if (parameters.Length == 1)
                     {
@@ -162,32 +183,27 @@ public static class Host
                         args = new[] { value };
                     }
                     string[] buttons;
-                    if (!buttonOf.TryGetValue(args == null ? method : method + " " + args[0], out buttons) && !buttonOf.TryGetValue(method, out buttons))
+                    if (!buttonOf.TryGetValue(args == null ? method : method + " " + args[0], out buttons) && !buttonOf.TryGetValue(method, out buttons)) return none;
+                    // Why each of the scene's buttons for it can't be pressed (null: it can).
+                    List<string> reasons = new List<string>();
+                    foreach (string format in buttons)
                     {
-                        string panel = Cover(null);
-                        if (panel != null) return method + ": its button lies under " + panel + "\n";
+                        string name = string.Format(format, args == null ? null : args[0], M_GameManager.Instance == null ? 0 : M_GameManager.Instance.nowFirstLevel);
+                        if (Named(name) != null) reasons.Add(CannotPress(name));
                     }
-                    else
-                    {
-                        List<string> reasons = new List<string>();
-                        foreach (string name in buttons)
-                        {
-                            string reason = CannotPress(string.Format(name, args == null ? null : args[0], M_GameManager.Instance == null ? 0 : M_GameManager.Instance.nowFirstLevel));
-                            if (reason == null) { reasons.Clear(); break; }
-                            reasons.Add(reason);
-                        }
-                        if (reasons.Count > 0) return string.Join("; ", reasons) + "\n";
-                    }
+                    if (buttons.Length == 0) reasons.Add(Cover(null) == null ? null : call + ": its button lies under " + Cover(null));
+                    if (reasons.Count == 0) return none;
+                    if (!reasons.Contains(null)) return string.Join("; ", reasons) + "\n";
                     m.Invoke(mb, args);
                     return "";
                 }
             }
         }
-        return "no button does " + method + "\n";
+        return none;
     }
 
     // A touch goes to the nearest enabled pointer-down handler on the object or its parents,
-    // unless a panel lies over it.
+    // unless a panel lies over it or the object is off screen.
     private static string Tap(string name)
     {
         bool found = false;
@@ -202,6 +218,7 @@ public static class Host
                 foreach (IPointerDownHandler handler in t.gameObject.GetComponents<IPointerDownHandler>())
                 {
                     if (!((Behaviour)handler).enabled) continue;
+                    if (!OnScreen(go)) return name + " is off screen\n";
                     PointerEventData data = new PointerEventData();
                     data.position = go.transform.position;
                     handler.OnPointerDown(data);
@@ -212,17 +229,20 @@ public static class Host
         return found ? "nothing takes a touch on " + name + "\n" : "no active " + name + "\n";
     }
 
+    // The object of that name, active or not, or null.
+    private static GameObject Named(string name)
+    {
+        foreach (GameObject go in Engine.Objects)
+        {
+            if (go.name == name) return go;
+        }
+        return null;
+    }
+
     // The screen's stand-in: what the player sees of one object.
     public static string Show(string name)
     {
-        GameObject shown = GameObject.Find(name);
-        if (shown == null)
-        {
-            foreach (GameObject go in Engine.Objects)
-            {
-                if (go.name == name) { shown = go; break; }
-            }
-        }
+        GameObject shown = GameObject.Find(name) ?? Named(name);
         if (shown == null) return "no " + name + "\n";
         StringBuilder sb = new StringBuilder();
         sb.Append(name).Append(" active=").Append(shown.activeInHierarchy);

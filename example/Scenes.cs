@@ -260,6 +260,7 @@ public static class Scenes
         Popup(canvas.transform, "exitPanel", "exitPopUp", "exitYesButton", "exitNoButton");
         Wire(ui, canvas.transform, SettingVar.keyBoxCount);
         ui.falseImage.transform.localScale = Vector3.zero;
+        ui.medalText.transform.localScale = Vector3.zero;
         ui.medalText.gameObject.SetActive(false);
         ui.practiceInfinityImage.SetActive(false);
     }

@@ -168,6 +168,7 @@ public class EndlessTests
             Assert.Equal("videoButton is not active\n", game.Do("click ClickVideo"));
             PlayToGameOver(game, 4);
             Assert.Equal("gameOverPanel takes the touch\n", game.Do("tap " + ActiveLane()));
+            Assert.Equal("no button does OnVideoReward\n", game.Do("click OnVideoReward"));
             game.Do("click ClickVideo");
             Assert.Equal("videoButton is not active\n", game.Do("click ClickVideo"));
             game.Wait(1f);

@@ -10,14 +10,17 @@ public class PracticeTests
         return Engine.Objects.Any(go => go.name == "Key" && go.activeInHierarchy && go.GetComponent<O_KeyBox>().enabled);
     }
 
-    // Waits for the stage's boxes, then taps the current key box until none is left to tap.
+    // Waits for the stage's boxes, then taps the current key box, once it is on screen, until
+    // none is left to tap.
     private static int TapStage(Session game)
     {
         for (int i = 0; i < 200 && !KeyReady(); i++) game.Wait(0.1f);
         int taps = 0;
         while (KeyReady())
         {
-            Assert.Equal("", game.Do("tap Key", "wait 0.05"));
+            string said = game.Do("tap Key", "wait 0.05");
+            if (said == "Key is off screen\n") continue;
+            Assert.Equal("", said);
             taps++;
         }
         for (int i = 0; i < 200 && !KeyReady(); i++) game.Wait(0.1f);
@@ -47,6 +50,8 @@ public class PracticeTests
             Assert.Equal(SettingVar.keyLevelList[0][4].Length, TapStage(game));
             Assert.True(game.Data.isOpenLevel[0, 4, 0]);
             Assert.False(game.Data.isOpenLevel[0, 4, 1]);
+            // The next stage's second box starts above the screen.
+            Assert.Equal("Key is off screen\n", game.Do("tap Key", "tap Key"));
             TapStage(game);
             Assert.True(game.Data.isOpenLevel[0, 4, 1]);
             Assert.False(game.Data.isClear[0]);
@@ -111,6 +116,7 @@ public class PracticeTests
             for (int fail = 1; fail <= 2 * SettingVar.seeAdCount; fail++)
             {
                 if (fail == SettingVar.seeAdCount + 1) M_DataManager.Instance.dbUser.isBuyNoAds = true;
+                if (game.Show("ratePanel", "active") == "True") game.Do("click ClickRateNo", "wait 0.3");
                 game.Do("click ClickPage 2", "wait 0.5", "click ClickSelectMartial 0", "wait 0.5", "click ClickStartPractice", "wait 1", "tap Key", "tap KeyBox", "wait 3");
                 int shown = Regex.Matches(game.Log, "Ad: interstitial shown").Count;
                 Assert.Equal(fail >= SettingVar.seeAdCount ? 1 : 0, shown);

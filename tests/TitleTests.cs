@@ -93,6 +93,7 @@ public class TitleTests
             Assert.Equal("$0.99", game.Show("openMoneyText", "text"));
             Assert.Equal("False", game.Show("openForceImage", "interactable"));
             Assert.Equal("openForceImage is not interactable\n", game.Do("click ClickOpenMartialYes"));
+            Assert.Equal("martial0 lies under openPanel\n", game.Do("click ClickSelectMartial 0"));
             Assert.False(game.Data.isOpen[1]);
             game.Do("click ClickOpenMartialNo", "wait 0.3");
             Assert.Equal("False", game.Show("openPanel", "active"));
@@ -249,6 +250,7 @@ public class TitleTests
                 game.Restart();
             }
             Assert.Equal("True", game.Show("ratePanel", "active"));
+            Assert.Equal("titleInfinityButton lies under ratePanel\n", game.Do("click ClickPage 0"));
             game.Do("click ClickRateNo", "wait 0.3");
             Assert.Equal("False", game.Show("ratePanel", "active"));
             game.Restart();
