@@ -10,9 +10,12 @@ public class O_Background : MonoBehaviour {
 
   public Sprite[] backImage;
 
+  Vector3 firstPosition;
+
   void Start () {
 
     InitEventListener();
+    firstPosition = transform.position;
 
     if (M_GameManager.Instance.isPractice)
     {
@@ -70,7 +73,10 @@ public class O_Background : MonoBehaviour {
 
   private void OnShakeCamera()
   {
+    // A shake ends where it started, so one paused part-way by the next hit would leave its
+    // offset; snapping back first keeps repeated shakes from drifting.
     transform.DOPause();
+    transform.position = firstPosition;
     transform.DOShakePosition(0.2f, SettingVar.shakeBackPower, 70);
     // Scales up briefly, then returns to firstBackSize over 0.5 seconds once the punch finishes.
     transform.DOScale(SettingVar.shakeBackSize, 0.2f).

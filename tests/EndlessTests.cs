@@ -58,6 +58,10 @@ public class EndlessTests
             Assert.NotEqual("(1, 1, 1)", game.Show("Background", "scale"));
             game.Wait(0.3f);
             Assert.Equal(-5 * SettingVar.keyBoxHeightGap, float.Parse(game.Show("keyPanel", "position").Trim('(').Split(',')[1]));
+            // Hits 0.1 s apart cut each 0.2 s shake short; the background still settles back.
+            game.Wait(0.5f);
+            Assert.Equal("(0, 0, 0)", game.Show("Background", "position"));
+            Assert.Equal("(1, 1, 1)", game.Show("Background", "scale"));
 
             // Well past the pool's 30 boxes, through a fever.
             PlayToGameOver(game, 45);
