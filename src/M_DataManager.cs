@@ -182,10 +182,14 @@ public class M_DataManager : MonoBehaviour, NorvelixLibrary.IEventListener
 		{
 			FileStream fs = File.Open (Application.persistentDataPath + "/playerData.dat", FileMode.Open);
 
-			if (fs != null && fs.Length > 0) 
-			{
-				DBData gd = (DBData)bf.Deserialize (fs);
+			// A damaged, cut-short or foreign file starts a new save, as an empty one does.
+			DBData gd = null;
+			try { if (fs != null && fs.Length > 0) gd = (DBData)bf.Deserialize (fs); }
+			catch (System.Runtime.Serialization.SerializationException) {}
+			catch (System.InvalidCastException) {}
 
+			if (gd != null) 
+			{
 				dbUser.isHaveData = true;
 
 				dbData = gd;
@@ -351,10 +355,14 @@ public class M_DataManager : MonoBehaviour, NorvelixLibrary.IEventListener
 		{
 			FileStream fs = File.Open (Application.persistentDataPath + "/playerUser.dat", FileMode.Open);
 
-			if (fs != null && fs.Length > 0) 
-			{
-				DBUser gd = (DBUser)bf.Deserialize (fs);
+			// A damaged, cut-short or foreign file starts a new user save, as an empty one does.
+			DBUser gd = null;
+			try { if (fs != null && fs.Length > 0) gd = (DBUser)bf.Deserialize (fs); }
+			catch (System.Runtime.Serialization.SerializationException) {}
+			catch (System.InvalidCastException) {}
 
+			if (gd != null) 
+			{
 				dbUser = gd;
 			} 
 			else 

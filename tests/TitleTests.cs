@@ -291,5 +291,20 @@ public class TitleTests
             Assert.Equal("77", game.Show("nowForceText", "text"));
             Assert.Equal("False", game.Show("noAdsButton", "active"));
         }
+
+        // A user save cut short, and a data file holding a user save, start a new save too.
+        using (Session game = new Session(folder =>
+        {
+            MemoryStream user = new MemoryStream();
+            new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(user, new M_DataManager.DBUser { isBuyNoAds = true });
+            File.WriteAllBytes(Path.Combine(folder, "playerData.dat"), user.ToArray());
+            File.WriteAllBytes(Path.Combine(folder, "playerUser.dat"), user.ToArray()[..50]);
+        }))
+        {
+            Assert.True(game.Data.isOpen[0]);
+            Assert.False(game.User.isBuyNoAds);
+            game.Do("click ClickPage 0", "wait 0.5");
+            Assert.Equal("0", game.Show("nowForceText", "text"));
+        }
     }
 }
