@@ -147,18 +147,22 @@ public class O_EnemyCreator : MonoBehaviour {
   private void OnFeverBox(int key)
   {
     nowKey = key;
+    // A fever hit leaves the enemy standing at the player; it is sent back when the fever ends.
+    feverEnemyList.Add(beforeEnemyObject);
+    feverEnemyPositionList.Add(beforeEnemyCreatePos);
     CreateEnemy(nowKey);
     MoveEnemy(true, true);
   }
 
   private void OnFeverEndBox(int param)
   {
+    // The last enemy of the fever stands too.
+    feverEnemyList.Add(beforeEnemyObject);
+    feverEnemyPositionList.Add(beforeEnemyCreatePos);
     for(int i=0; i<feverEnemyList.Count; i++)
     {
-      // Each recorded enemy still out flies back to its own spawn point; one already back in the
-      // pool is left alone. Both lists share an index, so they must always be added to and
-      // cleared together.
-      if (!feverEnemyList[i].activeSelf) continue;
+      // Each enemy left standing flies back to its own spawn point; both lists share an index, so
+      // they must always be added to and cleared together.
       feverEnemyList[i].transform.DOMove(feverEnemyPositionList[i], Random.Range(0.7f, 0.9f));
       StartCoroutine(UnactiveEnemyObject(feverEnemyList[i], 0.8f));
     }
@@ -212,6 +216,8 @@ public class O_EnemyCreator : MonoBehaviour {
     nowEnemyObject.GetComponent<SpriteRenderer>().sprite = attackSprite[Random.Range(0, attackSprite.Length)];
 
     nowEnemyCreatePos = tmpCreatePos;
+    // Kept for after the wait, since the next super hit may spawn into nowEnemyObject meanwhile.
+    GameObject tmpEnemyObject = nowEnemyObject;
 
     nowEnemyObject.transform.DOMove(pivot.transform.position, 0.2f);
 
@@ -223,9 +229,9 @@ public class O_EnemyCreator : MonoBehaviour {
     M_SoundManager.Instance.infinityHit.Play();
     M_EventManager.Instance.PostNotification(EVENT_TYPE.CAMERA_SHAKE_POSITION_SUPER, this, 0.5f);
 
-    nowEnemyObject.GetComponent<SpriteRenderer>().sprite = damageSprite[Random.Range(0, damageSprite.Length)];
-    nowEnemyObject.transform.DOMove(nowEnemyCreatePos, 1);
-    StartCoroutine(UnactiveEnemyObject(nowEnemyObject, 1));
+    tmpEnemyObject.GetComponent<SpriteRenderer>().sprite = damageSprite[Random.Range(0, damageSprite.Length)];
+    tmpEnemyObject.transform.DOMove(tmpCreatePos, 1);
+    StartCoroutine(UnactiveEnemyObject(tmpEnemyObject, 1));
 
 
     attackEffect.gameObject.GetComponent<SpriteRenderer>().color = Color.blue;
@@ -234,7 +240,7 @@ public class O_EnemyCreator : MonoBehaviour {
     attackEffect.DOKill();
     attackEffect.localScale = new Vector3(0.2f, 0.2f, 0.2f);
 
-    attackEffect.up = nowEnemyCreatePos - pivot.transform.position;
+    attackEffect.up = tmpCreatePos - pivot.transform.position;
 
     attackEffectObject.SetActive(true);
     attackEffect.DOPunchScale(new Vector3(0.2f, 0.2f, 0.2f), 0.1f, 10).
@@ -270,11 +276,6 @@ public class O_EnemyCreator : MonoBehaviour {
     nowEnemyObject.GetComponent<SpriteRenderer>().sprite = attackSprite[Random.Range(0, attackSprite.Length)];
 
     nowEnemyCreatePos = tmpCreatePos;
-
-    // Every spawn is recorded, not just fever spawns, so the lists also hold enemies already
-    // retired to the pool; they are emptied only when fever ends.
-    feverEnemyList.Add(nowEnemyObject);
-    feverEnemyPositionList.Add(nowEnemyCreatePos);
   }
 
   private void MoveEnemy(bool isAnswer, bool isFever)

@@ -4,10 +4,11 @@ using Xunit;
 
 public class EndlessTests
 {
-    private static Session StartEndless(bool clearFirstStyle = false, int seed = 0)
+    private static Session StartEndless(bool clearFirstStyle = false, int seed = 0, int level = 1)
     {
         Session game = new Session();
         M_DataManager.Instance.dbData.isClear[0] = clearFirstStyle;
+        M_DataManager.Instance.dbData.forceLevel = level;
         if (seed != 0) Random.InitState(seed);
         game.Do("click ClickPage 0", "wait 0.5", "click ClickStartInfinity", "wait 1");
         return game;
@@ -90,12 +91,21 @@ public class EndlessTests
         }
     }
 
+    // The enemies the creator keeps to send back when a fever ends.
+    private static int KeptForFeverEnd()
+    {
+        object list = typeof(O_EnemyCreator).GetField("feverEnemyList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .GetValue(GameObject.Find("O_EnemyCreator").GetComponent<O_EnemyCreator>());
+        return ((System.Collections.IList)list).Count;
+    }
+
     [Fact]
     public void FeverComboHitsStartAFeverThatEnds()
     {
         using (Session game = StartEndless())
         {
             Hit(game, SettingVar.feverCombo - 1);
+            Assert.Equal(0, KeptForFeverEnd());
             Assert.Equal("False", game.Show("FeverPowerImage", "active"));
             Hit(game, 1);
             game.Wait(1f);
@@ -117,6 +127,7 @@ public class EndlessTests
             game.Wait(1.1f);
             Assert.Equal("(0, -3, -2.5)", game.Show("Enemy", "position"));
             Assert.Single(Engine.Objects, go => go.name == "Enemy" && go.activeInHierarchy);
+            Assert.Equal(0, KeptForFeverEnd());
         }
     }
 
@@ -161,6 +172,16 @@ public class EndlessTests
             Assert.Equal("(0, -3, -2.5)", game.Show("Enemy", "position"));
             Hit(game, 1);
             Assert.Equal(4 + 7 + 1, Force(game));
+        }
+
+        // At level 60 the super hits come 2 s / 13 apart, closer than an enemy's 0.2 s dash; each
+        // still knocks back its own enemy, and the next one waits at the player.
+        using (Session game = StartEndless(true, 34, 60))
+        {
+            Hit(game, 5);
+            game.Wait(5f);
+            Assert.Equal(1, Count("Enemy", go => true));
+            Assert.Equal("(0, -3, -2.5)", game.Show("Enemy", "position"));
         }
     }
 
