@@ -79,6 +79,8 @@ public class M_PracticeUIManager : MonoBehaviour
     private void Start()
     {
         nowMedalLevel = 1;
+        screenWidth = Screen.width;
+        screenHeight = Screen.height;
         // 씬체인지이펙트 초기값
         firstSceneChangeRightX = sceneChangePanel.anchoredPosition3D.x + (screenWidth * 0.5f);
         firstSceneChangeLeftX = -sceneChangePanel.anchoredPosition3D.x + (screenWidth * 0.5f);
@@ -86,9 +88,6 @@ public class M_PracticeUIManager : MonoBehaviour
 
         // Cached once; every sound call below assumes the sound manager's Awake has already run.
         soundInstance = M_SoundManager.Instance;
-
-        screenWidth = Screen.width;
-        screenHeight = Screen.height;
 
         InitEventListener();                        // 필요한 일 전달
 
