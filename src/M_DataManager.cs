@@ -168,31 +168,31 @@ public class M_DataManager : MonoBehaviour, NorvelixLibrary.IEventListener
 			dbData = param;
 		}
 
-		bf.Serialize(file,param as DBData);
+		bf.Serialize(file,param);
 		file.Close();
 	}
 
 	public void OnDataLoad()
 	{
-		//2-2단계: 파일 불러오기 초기화
+		//파일 불러오기 초기화
 		BinaryFormatter bf=new BinaryFormatter();
 
-		//3: 데이터 파일이 있는지 검사
+		//데이터 파일이 있는지 검사
 		if (File.Exists (Application.persistentDataPath + "/playerData.dat")) 
 		{
 			FileStream fs = File.Open (Application.persistentDataPath + "/playerData.dat", FileMode.Open);
 
 			// A damaged, cut-short or foreign file starts a new save, as an empty one does.
-			DBData gd = null;
-			try { if (fs != null && fs.Length > 0) gd = (DBData)bf.Deserialize (fs); }
+			DBData savedData = null;
+			try { if (fs != null && fs.Length > 0) savedData = (DBData)bf.Deserialize (fs); }
 			catch (System.Runtime.Serialization.SerializationException) {}
 			catch (System.InvalidCastException) {}
 
-			if (gd != null) 
+			if (savedData != null) 
 			{
 				dbUser.isHaveData = true;
 
-				dbData = gd;
+				dbData = savedData;
 			} 
 			else 
 			{
@@ -317,9 +317,9 @@ public class M_DataManager : MonoBehaviour, NorvelixLibrary.IEventListener
 		OnUserSave ();
 	}
 
-	private void OnUpdateIsHaveData(bool tmp)
+	private void OnUpdateIsHaveData(bool isHaveData)
 	{
-		dbUser.isHaveData = tmp;
+		dbUser.isHaveData = isHaveData;
 		OnUserSave ();
 	}
 
@@ -341,29 +341,29 @@ public class M_DataManager : MonoBehaviour, NorvelixLibrary.IEventListener
 		BinaryFormatter bf=new BinaryFormatter();
 		FileStream file=File.Create(Application.persistentDataPath + "/playerUser.dat");
 
-		bf.Serialize(file,dbUser as DBUser);
+		bf.Serialize(file,dbUser);
 		file.Close();
 	}
 
 	private void OnUserLoad()
 	{
-		//2-2단계: 파일 불러오기 초기화
+		//파일 불러오기 초기화
 		BinaryFormatter bf=new BinaryFormatter();
 
-		//3: 데이터 파일이 있는지 검사
+		//데이터 파일이 있는지 검사
 		if (File.Exists (Application.persistentDataPath + "/playerUser.dat")) 
 		{
 			FileStream fs = File.Open (Application.persistentDataPath + "/playerUser.dat", FileMode.Open);
 
 			// A damaged, cut-short or foreign file starts a new user save, as an empty one does.
-			DBUser gd = null;
-			try { if (fs != null && fs.Length > 0) gd = (DBUser)bf.Deserialize (fs); }
+			DBUser savedUser = null;
+			try { if (fs != null && fs.Length > 0) savedUser = (DBUser)bf.Deserialize (fs); }
 			catch (System.Runtime.Serialization.SerializationException) {}
 			catch (System.InvalidCastException) {}
 
-			if (gd != null) 
+			if (savedUser != null) 
 			{
-				dbUser = gd;
+				dbUser = savedUser;
 			} 
 			else 
 			{
