@@ -221,8 +221,7 @@ public class M_TitleUIManager : MonoBehaviour {
             noAdsButton.SetActive(true);
         }
 
-        var tmpMute = M_DataManager.Instance.dbUser.isEffectMute;
-        if (tmpMute == true)
+        if (M_DataManager.Instance.dbUser.isEffectMute)
         {
             muteButton.GetComponent<Image>().sprite = muteSprite;
         }
@@ -703,8 +702,8 @@ public class M_TitleUIManager : MonoBehaviour {
         {
             // Stages are laid out three per group. Example: stage 7 is group 2, position 1.
             // levelButton must follow the same ordering.
-            int firstLevel = i / 3;
-            int secondLevel = i % 3;
+            int firstLevel = i / SettingVar.secondLevelCount;
+            int secondLevel = i % SettingVar.secondLevelCount;
 
             if (tmpIsOpen[(int)nowMartial, firstLevel, secondLevel]) {
                 nowStar++;
@@ -749,7 +748,7 @@ public class M_TitleUIManager : MonoBehaviour {
         }
 
         // nowStar counts open stages of the current style.
-        collectionStarText.text = nowStar.ToString() + " / 15";
+        collectionStarText.text = nowStar.ToString() + " / " + SettingVar.allLevelCount;
         collectionItemImage.sprite = martialSprite[(int)nowMartial];
         // The collection item is shown dimmed with a lock until this style is cleared.
         if (M_DataManager.Instance.dbData.isClear[(int)nowMartial])
@@ -771,7 +770,6 @@ public class M_TitleUIManager : MonoBehaviour {
     private void InitMartialButtonPanel() {
 
         martialPanelForceText.text = M_DataManager.Instance.dbData.force.ToString();
-        int nowForce = M_DataManager.Instance.dbData.force;
         bool[] tmpIsOpen = M_DataManager.Instance.dbData.isOpen;
 
         for (int i = 0; i < SettingVar.martialCount; i++)
@@ -839,19 +837,16 @@ public class M_TitleUIManager : MonoBehaviour {
     /// </summary>
     public void ClickMute() {
         M_SoundManager.Instance.click.Play();
-        var tmpMute = M_DataManager.Instance.dbUser.isEffectMute;
 
-        if (tmpMute == true) {
+        if (M_DataManager.Instance.dbUser.isEffectMute) {
             //on
             M_EventManager.Instance.PostNotification(EVENT_TYPE.UPDATE_IS_EFFECT_MUTE, this, false);
             muteButton.GetComponent<Image>().sprite = noMuteSprite;
-            tmpMute = false;
         }
         else {
             //off
             M_EventManager.Instance.PostNotification(EVENT_TYPE.UPDATE_IS_EFFECT_MUTE, this, true);
             muteButton.GetComponent<Image>().sprite = muteSprite;
-            tmpMute = true;
         }
     }
 
