@@ -99,8 +99,8 @@ public class M_PracticeUIManager : MonoBehaviour
         nowFirstLevel = M_GameManager.Instance.nowFirstLevel;           // 매니저에서 필요한 정보 받아옴
         nowSecondLevel = 0;
         nowMartial = M_GameManager.Instance.nowMartial;                 // 매니저에서 필요한 정보 받아옴
-        // Fills keyArray here, and CreateKey appends the same keys again, so keyArray holds the
-        // stage twice until the first KeyBoxListInit clears it.
+        // Fills keyArray here, but KeyBoxListInit below clears it again before CreateKey adds the
+        // same keys.
         for (int i = 0; i < SettingVar.keyLevelList[nowMartial][nowFirstLevel].Length; i++)
         {
             keyArray.Add(SettingVar.keyLevelList[nowMartial][nowFirstLevel][i]);
@@ -161,7 +161,7 @@ public class M_PracticeUIManager : MonoBehaviour
     {
         if (isPass)
         {
-            Transform _tmp = keyBoxList[nowKeyIndex].transform;
+            Transform keyTrans = keyBoxList[nowKeyIndex].transform;
 
             keyBoxList[nowKeyIndex].GetComponent<O_KeyBoxLate>().enabled = false;                       // 이 키 박스는 이제 안밀려납니다.
 
@@ -184,10 +184,10 @@ public class M_PracticeUIManager : MonoBehaviour
 
             // Kills running tweens on the box before fading it, so its scale-to-zero tween from
             // above is cancelled and the box stays at its current scale.
-            _tmp.DOKill();
-            _tmp.GetChild(0).GetComponent<Image>().DOFade(0.2f, 0.1f);
-            _tmp.SetSiblingIndex(0);
-            _tmp.gameObject.GetComponent<Image>().DOFade(0, 0);
+            keyTrans.DOKill();
+            keyTrans.GetChild(0).GetComponent<Image>().DOFade(0.2f, 0.1f);
+            keyTrans.SetSiblingIndex(0);
+            keyTrans.gameObject.GetComponent<Image>().DOFade(0, 0);
 
             KeyBoxScriptControl(nowKeyIndex, false);
             nowKeyIndex++;                                                                              // 이제 다음 박스를 지적합니다.
@@ -280,9 +280,9 @@ public class M_PracticeUIManager : MonoBehaviour
 
         M_GameManager.Instance.isTitle = true;
 
-        foreach (GameObject _tmp in keyBoxList)                //키박스 멈추기
+        foreach (GameObject key in keyBoxList)                //키박스 멈추기
         {
-            _tmp.GetComponent<O_KeyBoxMoveScript>().isMove = false;
+            key.GetComponent<O_KeyBoxMoveScript>().isMove = false;
         }
         soundInstance.gameOver.Play();                                     // 음 남발은 안된다, 잘못 사용하면 실패한다.
         // Setting isFail ends the StartDown loop on its next check.
@@ -329,56 +329,56 @@ public class M_PracticeUIManager : MonoBehaviour
 
         for (int i = 0; i < keyArr.Length; i++)
         {
-            GameObject _tmp;
+            GameObject key;
             if (isFirstLevelZero)
             {
-                // TryGetNextObject's result is ignored; an empty pool leaves _tmp null and the
+                // TryGetNextObject's result is ignored; an empty pool leaves key null and the
                 // next line throws.
-                keyBoxPool.TryGetNextObject(new Vector3(screenWidth * 0.5f, SettingVar.keyBoxHeightGap * i, 0), Quaternion.identity, out _tmp);
+                keyBoxPool.TryGetNextObject(new Vector3(screenWidth * 0.5f, SettingVar.keyBoxHeightGap * i, 0), Quaternion.identity, out key);
             }
             else
             {
-                keyBoxPool.TryGetNextObject(new Vector3(screenWidth * 0.5f, SettingVar.keyBoxHeightGap * i + screenHeight, 0), Quaternion.identity, out _tmp);
+                keyBoxPool.TryGetNextObject(new Vector3(screenWidth * 0.5f, SettingVar.keyBoxHeightGap * i + screenHeight, 0), Quaternion.identity, out key);
             }
-            _tmp.GetComponent<O_KeyBoxLate>().enabled = true;       //박스는 다시 밀려나는 선천집인 특징을 가지고있습니다.
-            _tmp.transform.localScale = Vector3.one;
-            _tmp.GetComponent<O_KeyBoxMoveScript>().isMove = false;
+            key.GetComponent<O_KeyBoxLate>().enabled = true;       //박스는 다시 밀려나는 선천집인 특징을 가지고있습니다.
+            key.transform.localScale = Vector3.one;
+            key.GetComponent<O_KeyBoxMoveScript>().isMove = false;
             // Speed grows 10% per first level. Example: 500 at level 3 gives 500 + 150 = 650.
             // Martial 9 and above override this with a flat +40%.
-            _tmp.GetComponent<O_KeyBoxMoveScript>().scrollSpeed = tmpSpeed + ((0.1f * nowFirstLevel) * tmpSpeed);
+            key.GetComponent<O_KeyBoxMoveScript>().scrollSpeed = tmpSpeed + ((0.1f * nowFirstLevel) * tmpSpeed);
             if (nowMartial >= 9)
             {
-                _tmp.GetComponent<O_KeyBoxMoveScript>().scrollSpeed = tmpSpeed + ((0.4f) * tmpSpeed);
+                key.GetComponent<O_KeyBoxMoveScript>().scrollSpeed = tmpSpeed + ((0.4f) * tmpSpeed);
             }
-            _tmp.GetComponent<RectTransform>().sizeDelta = new Vector2(0, SettingVar.keyBoxHeight);
+            key.GetComponent<RectTransform>().sizeDelta = new Vector2(0, SettingVar.keyBoxHeight);
             // Moved to the back so it stays hidden; a box drawn in front of the panel shows.
-            _tmp.transform.SetSiblingIndex(0);      //최대한으로 보이지 않게 하기 심지어 panel보다 앞쪽에 있으면 보인다.
-            Transform _padding = _tmp.transform.GetChild(0);
+            key.transform.SetSiblingIndex(0);      //최대한으로 보이지 않게 하기 심지어 panel보다 앞쪽에 있으면 보인다.
+            Transform keyBG = key.transform.GetChild(0);
             if (isFirstLevelZero)
             {
                 // Key value k selects the column: x = keyBoxWidthGap * k. Example: gap 200 and key
                 // 2 give x = 400.
-                _padding.position = new Vector3((SettingVar.keyBoxWidthGap * 0.5f) * (keyArr[i] * 2), SettingVar.keyBoxHeightGap * i - SettingVar.keyBoxHeightToBottom, 0);
+                keyBG.position = new Vector3((SettingVar.keyBoxWidthGap * 0.5f) * (keyArr[i] * 2), SettingVar.keyBoxHeightGap * i - SettingVar.keyBoxHeightToBottom, 0);
             }
             else
             {
-                _padding.position = new Vector3((SettingVar.keyBoxWidthGap * 0.5f) * (keyArr[i] * 2), SettingVar.keyBoxHeightGap * i - SettingVar.keyBoxHeightToBottom + screenHeight, 0);
+                keyBG.position = new Vector3((SettingVar.keyBoxWidthGap * 0.5f) * (keyArr[i] * 2), SettingVar.keyBoxHeightGap * i - SettingVar.keyBoxHeightToBottom + screenHeight, 0);
             }
 
             // Key values index keyBoxSprite, so every key must be less than its length.
-            _padding.GetComponent<Image>().sprite = keyBoxSprite[keyArr[i]];
+            keyBG.GetComponent<Image>().sprite = keyBoxSprite[keyArr[i]];
 
-            _tmp.GetComponent<Image>().DOFade(0, 0);
-            _padding.GetComponent<Image>().DOFade(1, 0);
-            _padding.GetComponent<RectTransform>().sizeDelta = new Vector2(SettingVar.keyBoxWidth, SettingVar.keyBoxHeightReal);
-            keyBoxList.Add(_tmp);
+            key.GetComponent<Image>().DOFade(0, 0);
+            keyBG.GetComponent<Image>().DOFade(1, 0);
+            keyBG.GetComponent<RectTransform>().sizeDelta = new Vector2(SettingVar.keyBoxWidth, SettingVar.keyBoxHeightReal);
+            keyBoxList.Add(key);
 
-            _padding.GetComponent<Image>().enabled = true;         // 보여주는 스프라이트 순서
+            keyBG.GetComponent<Image>().enabled = true;         // 보여주는 스프라이트 순서
 
             // 퍼포먼스 이슈
             if (i >= SettingVar.firstShowKeyBoxCountPractice)
             {
-                _padding.GetComponent<Image>().enabled = false;
+                keyBG.GetComponent<Image>().enabled = false;
             }
         }
         KeyBoxScriptControl(0, true);  //첫박스 판정가능함
@@ -402,9 +402,9 @@ public class M_PracticeUIManager : MonoBehaviour
         isDown = true;
         StartCoroutine(StartDown());                    // 실제 판정이 있는 코루틴
 
-        foreach (GameObject _tmp in keyBoxList)            // 키박스 흐르기
+        foreach (GameObject key in keyBoxList)            // 키박스 흐르기
         {
-            _tmp.GetComponent<O_KeyBoxMoveScript>().isMove = true;
+            key.GetComponent<O_KeyBoxMoveScript>().isMove = true;
         }
     }
     // 여기가 실제 판정입니다.
@@ -443,9 +443,9 @@ public class M_PracticeUIManager : MonoBehaviour
         M_GameManager.Instance.isPracticeReturn = true;
 
         M_GameManager.Instance.isTitle = true;
-        foreach (GameObject _tmp in keyBoxList)                    // 키박스 멈추기
+        foreach (GameObject key in keyBoxList)                    // 키박스 멈추기
         {
-            _tmp.GetComponent<O_KeyBoxMoveScript>().isMove = false;
+            key.GetComponent<O_KeyBoxMoveScript>().isMove = false;
         }
         soundInstance.gameOver.Play();
         gameControlPanel.SetActive(true);                          //씬체인지 전 조작 막기
@@ -616,9 +616,9 @@ public class M_PracticeUIManager : MonoBehaviour
     // 다시 키박스 리스트를 준비하는 초기화 함수
     private void KeyBoxListInit()
     {
-        foreach (GameObject _tmp in keyBoxList)
+        foreach (GameObject key in keyBoxList)
         {
-            _tmp.SetActive(false);
+            key.SetActive(false);
         }
         nowKeyIndex = 0;
         createCount = 0;
@@ -657,9 +657,9 @@ public class M_PracticeUIManager : MonoBehaviour
         soundInstance.open.Play();                           // 여기도 이펙트
 
         M_EventManager.Instance.PostNotification(EVENT_TYPE.SHAKE_POSITION, this, 1f);
-        foreach (GameObject _tmp in keyBoxList)
+        foreach (GameObject key in keyBoxList)
         {
-            _tmp.transform.GetChild(0).GetComponent<Image>().DOFade(0, 0.5f);
+            key.transform.GetChild(0).GetComponent<Image>().DOFade(0, 0.5f);
         }
         yield return new WaitForSeconds(0.5f);
         soundInstance.super00(nowMartial);
