@@ -55,7 +55,7 @@ public class M_InfinityUIManager : MonoBehaviour {
     /// <summary>
     /// 임시 랜덤키 숫자 저장용
     /// </summary>
-    private int tmpInt = -1;
+    private int beforeKey = -1;
 
     /// <summary>
     /// (tmp)초식모드 진입여부
@@ -599,9 +599,9 @@ public class M_InfinityUIManager : MonoBehaviour {
     /// <summary>
     /// 피버 전 이팩트
     /// </summary>
-    /// <param name="tmp"></param>
+    /// <param name="key"></param>
     /// <returns></returns>
-    public IEnumerator FeverReadyEffect(int tmp) {
+    public IEnumerator FeverReadyEffect(int key) {
         SetInfinitySize(false);
 
         feverEndIndex = 0;
@@ -666,7 +666,7 @@ public class M_InfinityUIManager : MonoBehaviour {
         soundInstance.shout.Play();
         soundInstance.fly.Play();
 
-        M_EventManager.Instance.PostNotification(EVENT_TYPE.FEVER_END_KEY_BOX, this, tmp);
+        M_EventManager.Instance.PostNotification(EVENT_TYPE.FEVER_END_KEY_BOX, this, key);
         gameControlPanel.SetActive(false);
 
         infinityKeyPanel.GetComponent<O_KeyBoxPanel>().enabled = true;
@@ -689,13 +689,13 @@ public class M_InfinityUIManager : MonoBehaviour {
         for (int i = 0; i < SettingVar.hideInSuperCount; i++) {
             // Reads hideInSuperCount keys from tmpIndex onward, so that many keys must already
             // exist.
-            GameObject tmpGameObject = keyBoxList[tmpIndex + i].transform.GetChild(0).gameObject;
+            GameObject keyBGObject = keyBoxList[tmpIndex + i].transform.GetChild(0).gameObject;
             keyIndexArray[tmpIndex + i] = 0;
-            tmpGameObject.GetComponent<Image>().sprite = keyBoxSprite[keyArray[tmpIndex + i]];
-            tmpGameObject.GetComponent<Image>().enabled = true;
-            tmpGameObject.GetComponent<Image>().DOFade(0, 0);
-            tmpGameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(SettingVar.keyBoxWidth, SettingVar.keyBoxHeightReal);
-            tmpGameObject.transform.position = new Vector3(SettingVar.keyBoxWidthGap * 0.5f * ((keyArray[tmpIndex + i]) * 2), tmpGameObject.transform.position.y, 0);
+            keyBGObject.GetComponent<Image>().sprite = keyBoxSprite[keyArray[tmpIndex + i]];
+            keyBGObject.GetComponent<Image>().enabled = true;
+            keyBGObject.GetComponent<Image>().DOFade(0, 0);
+            keyBGObject.GetComponent<RectTransform>().sizeDelta = new Vector2(SettingVar.keyBoxWidth, SettingVar.keyBoxHeightReal);
+            keyBGObject.transform.position = new Vector3(SettingVar.keyBoxWidthGap * 0.5f * ((keyArray[tmpIndex + i]) * 2), keyBGObject.transform.position.y, 0);
         }
     }
 
@@ -731,7 +731,7 @@ public class M_InfinityUIManager : MonoBehaviour {
                 // In fever every lane panel is stacked at x 0 and four lanes wide, so a hit
                 // anywhere counts.
                 infinityKeyBox[i].transform.position = new Vector3(0, screenHeight * 0.5f, 0);
-                infinityKeyBox[i].GetComponent<RectTransform>().sizeDelta = new Vector2(SettingVar.keyBoxWidth * 4, infinityKeyBox[i].GetComponent<RectTransform>().sizeDelta.y);
+                infinityKeyBox[i].GetComponent<RectTransform>().sizeDelta = new Vector2(SettingVar.keyBoxWidth * SettingVar.keyBoxCount, infinityKeyBox[i].GetComponent<RectTransform>().sizeDelta.y);
             }
         }
         else if (!isFever)
@@ -882,10 +882,10 @@ public class M_InfinityUIManager : MonoBehaviour {
     /// <summary>
     /// 초식 발동
     /// </summary>
-    /// <param name="tmp">초식 인덱스 번호</param>
-    /// <param name="tmpKey">키박스 번호</param>
+    /// <param name="superNum">초식 인덱스 번호</param>
+    /// <param name="nextKey">키박스 번호</param>
     /// <returns></returns>
-    public IEnumerator SuperPlay(int tmp, int tmpKey) {
+    public IEnumerator SuperPlay(int superNum, int nextKey) {
         M_EventManager.Instance.PostNotification(EVENT_TYPE.CAMERA_MOVE_Y, this, 2f);
 
         comboGauge.transform.DOMoveX(firstSuperMartialImageLeftX, 0.2f);
@@ -900,18 +900,18 @@ public class M_InfinityUIManager : MonoBehaviour {
         // One extra hit for every 10 force levels. Level 25 gives 7 + 2 = 9 hits, and waitTime
         // splits the animation time evenly among them.
         int tmpAttackNum = 7 + forceLevel / 10;
-        float waitTime = SettingVar.finalAnimationTime[tmp - 8] / tmpAttackNum;
+        float waitTime = SettingVar.finalAnimationTime[superNum - 8] / tmpAttackNum;
         gameControlPanel.SetActive(true);
 
         superEffectImage.DOFade(0, 0);
         superEffectObject.SetActive(true);
         superEffectImage.DOFade(1, 0.2f);
         yield return new WaitForSeconds(0.1f);
-        soundInstance.super00(tmp - 8);
+        soundInstance.super00(superNum - 8);
 
 
         superMartialImage.gameObject.SetActive(true);
-        superMartialImage.sprite = martialSprite[tmp - 8];
+        superMartialImage.sprite = martialSprite[superNum - 8];
 
         superMartialObject.DOMoveX(firstSuperMartialImageRightX, 0f);
         superMartialObject.DOMoveX(screenWidth * 0.5f, 0.3f);
@@ -946,7 +946,7 @@ public class M_InfinityUIManager : MonoBehaviour {
         superEffectImage.DOFade(0, 0.2f);
         yield return new WaitForSeconds(0.2f);
 
-        M_EventManager.Instance.PostNotification(EVENT_TYPE.MOVE_PLAYER, this, tmp);
+        M_EventManager.Instance.PostNotification(EVENT_TYPE.MOVE_PLAYER, this, superNum);
         superEffectObject.SetActive(false);
 
         M_EventManager.Instance.PostNotification(EVENT_TYPE.SUPER_PASS, this, -1);
@@ -972,7 +972,7 @@ public class M_InfinityUIManager : MonoBehaviour {
 
         // The last pass carries the lane of the key after the super key. The earlier passes send
         // -1.
-        M_EventManager.Instance.PostNotification(EVENT_TYPE.SUPER_PASS, this, tmpKey);
+        M_EventManager.Instance.PostNotification(EVENT_TYPE.SUPER_PASS, this, nextKey);
 
         gameControlPanel.SetActive(false);
         KeyBoxActiveControl(true, nowKeyIndex);
@@ -994,7 +994,7 @@ public class M_InfinityUIManager : MonoBehaviour {
     /// <param name="isPass"></param>
     private void OnClickKeyBox(bool isPass) {
         if (isPass) {
-            Transform tmpT = keyBoxList[nowKeyIndex].transform;
+            Transform keyTrans = keyBoxList[nowKeyIndex].transform;
             // Kind 0 is a normal key, 1 a fever key, and any other value starts a super attack.
             if (keyIndexArray[nowKeyIndex] == 0) {
                 nowGameCombo++;
@@ -1007,7 +1007,7 @@ public class M_InfinityUIManager : MonoBehaviour {
                 // The next key's lane is read at nowKeyIndex + 1, so at least one key must exist
                 // past the current one.
                 M_EventManager.Instance.PostNotification(EVENT_TYPE.PASS_KEY_BOX, this, keyArray[nowKeyIndex + 1]);
-                tmpT.DOScale(0, 0.2f);
+                keyTrans.DOScale(0, 0.2f);
                 OnTouchEffect(0.2f);
                 TextRenew();
             }
@@ -1018,7 +1018,7 @@ public class M_InfinityUIManager : MonoBehaviour {
                 feverEffectImageObject.SetActive(true);
                 feverEffectImage.DOFade(feverEffectImage.color.a + 0.02f, 0.1f);
                 M_EventManager.Instance.PostNotification(EVENT_TYPE.FEVER_KEY_BOX, this, keyArray[nowKeyIndex + 1]);
-                tmpT.DOScale(0, 0.2f);
+                keyTrans.DOScale(0, 0.2f);
 
                 feverPowerScale += 0.02f;
                 feverPowerImage.transform.DOScale(feverPowerScale, 0.3f);
@@ -1033,7 +1033,7 @@ public class M_InfinityUIManager : MonoBehaviour {
                 // finalAnimationTime, martialSprite and super00, so those arrays are indexed by k.
                 StartCoroutine(SuperPlay(keyIndexArray[nowKeyIndex] + 8 - 3, keyArray[nowKeyIndex + 1]));
 
-                tmpT.DOScale(0, 0.2f);
+                keyTrans.DOScale(0, 0.2f);
                 OnTouchEffect(0.2f);
             }
 
@@ -1050,9 +1050,9 @@ public class M_InfinityUIManager : MonoBehaviour {
                 M_EventManager.Instance.PostNotification(EVENT_TYPE.SHAKE_CAMERA, this, false);
             }
 
-            tmpT.DOKill();
-            tmpT.GetChild(0).GetComponent<Image>().DOFade(0.2f, 0.1f);
-            tmpT.SetSiblingIndex(0);
+            keyTrans.DOKill();
+            keyTrans.GetChild(0).GetComponent<Image>().DOFade(0.2f, 0.1f);
+            keyTrans.SetSiblingIndex(0);
             keyBoxList[nowKeyIndex].GetComponent<Image>().DOFade(0, 0);
             KeyBoxScriptControl(nowKeyIndex, false);
 
@@ -1079,7 +1079,7 @@ public class M_InfinityUIManager : MonoBehaviour {
             keyPanel.transform.DOMoveY(nowHeightPosition, 0.3f);
             // Refills every 10 keys, at indices 5, 15 and so on, so the list stays ahead of the
             // reads at nowKeyIndex + 1 and at the fever index.
-            if (nowKeyIndex % 10 == 5) {
+            if (nowKeyIndex % SettingVar.infinityCreateCount == 5) {
                 CreateKey(SettingVar.infinityCreateCount, false);
             }
             if (isFever) {
@@ -1087,12 +1087,12 @@ public class M_InfinityUIManager : MonoBehaviour {
                 // key, so the fever run keeps going past the current key.
                 feverEndIndex = nowKeyIndex + SettingVar.feverChangeKeyBoxCount;
 
-                GameObject tmpGameObject = keyBoxList[feverEndIndex - 1].transform.GetChild(0).gameObject;
+                GameObject keyBGObject = keyBoxList[feverEndIndex - 1].transform.GetChild(0).gameObject;
                 keyIndexArray[feverEndIndex - 1] = 1;
-                tmpGameObject.GetComponent<Image>().sprite = feverSprite[keyArray[feverEndIndex - 1]];
+                keyBGObject.GetComponent<Image>().sprite = feverSprite[keyArray[feverEndIndex - 1]];
 
-                tmpGameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(SettingVar.keyBoxWidth * 4, SettingVar.keyBoxHeightReal);
-                tmpGameObject.transform.position = new Vector3(0, tmpGameObject.transform.position.y, tmpGameObject.transform.position.z);
+                keyBGObject.GetComponent<RectTransform>().sizeDelta = new Vector2(SettingVar.keyBoxWidth * SettingVar.keyBoxCount, SettingVar.keyBoxHeightReal);
+                keyBGObject.transform.position = new Vector3(0, keyBGObject.transform.position.y, keyBGObject.transform.position.z);
             }
             else {
                 if (!isFever && isFeverNow) {
@@ -1156,12 +1156,12 @@ public class M_InfinityUIManager : MonoBehaviour {
         // ends one past the last of them.
         for (int i = 0; i < SettingVar.feverChangeKeyBoxCount; i++) {
             feverEndIndex += 1;
-            GameObject tmpGameObject = keyBoxList[nowKeyIndex + i].transform.GetChild(0).gameObject;
-            tmpGameObject.GetComponent<Image>().sprite = feverSprite[keyArray[nowKeyIndex + i]];
+            GameObject keyBGObject = keyBoxList[nowKeyIndex + i].transform.GetChild(0).gameObject;
+            keyBGObject.GetComponent<Image>().sprite = feverSprite[keyArray[nowKeyIndex + i]];
             keyIndexArray[nowKeyIndex + i] = 1;
 
-            tmpGameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(SettingVar.keyBoxWidth * 4, SettingVar.keyBoxHeightReal);
-            tmpGameObject.transform.position = new Vector3(0, tmpGameObject.transform.position.y, tmpGameObject.transform.position.z);
+            keyBGObject.GetComponent<RectTransform>().sizeDelta = new Vector2(SettingVar.keyBoxWidth * SettingVar.keyBoxCount, SettingVar.keyBoxHeightReal);
+            keyBGObject.transform.position = new Vector3(0, keyBGObject.transform.position.y, keyBGObject.transform.position.z);
         }
         StartCoroutine(FeverStart());
     }
@@ -1221,7 +1221,7 @@ public class M_InfinityUIManager : MonoBehaviour {
     /// </summary>
     private void UpdateComboGauge() {
         // With feverCombo 20 and 5 combo, the fill is 0.25. It reaches full when fever triggers.
-        comboGaugeFront.fillAmount = (float)nowFeverCombo / (float)SettingVar.feverCombo;
+        comboGaugeFront.fillAmount = (float)nowFeverCombo / SettingVar.feverCombo;
     }
 
     /// <summary>
@@ -1241,9 +1241,9 @@ public class M_InfinityUIManager : MonoBehaviour {
     /// <summary>
     /// 포스 추가
     /// </summary>
-    /// <param name="tmp"></param>
-    private void AddForce(int tmp) {
-        nowGameForce += tmp;
+    /// <param name="force"></param>
+    private void AddForce(int force) {
+        nowGameForce += force;
         infinityInGameForceText.text = nowGameForce.ToString();
 
         infinityInGameComboText.text = nowGameCombo.ToString() + " COMBO !";
@@ -1258,14 +1258,14 @@ public class M_InfinityUIManager : MonoBehaviour {
         // Probability is indexed by how many forms are cleared, so collectionProb needs at least
         // martialCount + 1 entries. With 0.05 the threshold is 50, and a roll in 1..999 of 50 or
         // less gives a super key.
-        int tmpInt = (int)(SettingVar.collectionProb[clearCollectionList.Count] * 1000);
+        int superProb = (int)(SettingVar.collectionProb[clearCollectionList.Count] * 1000);
 
         int tmpRandomValue = Random.Range(1, 1000);
 
         // Random.Range(1, 1000) on ints returns 1..999, so a threshold of 1000 or more always
         // passes. When the list is empty the threshold must be zero or less, or the pick below
         // indexes an empty list.
-        if (tmpRandomValue > tmpInt) return -1;
+        if (tmpRandomValue > superProb) return -1;
         else return clearCollectionList[Random.Range(0, clearCollectionList.Count)];
     }
 
@@ -1276,19 +1276,19 @@ public class M_InfinityUIManager : MonoBehaviour {
     /// <param name="isFirst">로비 진입 체크</param>
     public void CreateKey(int tmpCreateCount, bool isFirst) {
         for (int i = 0; i < tmpCreateCount; i++) {
-            int tmp = Random.Range(0, 4);
-            // Keeps two keys in a row out of the same lane. tmpInt holds the lane picked last and
+            int nowKey = Random.Range(0, SettingVar.keyBoxCount);
+            // Keeps two keys in a row out of the same lane. beforeKey holds the lane picked last and
             // carries over between CreateKey calls.
-            while (tmp == tmpInt) {
-                tmp = Random.Range(0, 4);
+            while (nowKey == beforeKey) {
+                nowKey = Random.Range(0, SettingVar.keyBoxCount);
             }
             // The first key of a fresh run is forced into lane 0 after the repeat check, so the
             // next key only avoids lane 0.
             if (isFirst && i == 0) {
-                tmp = 0;
+                nowKey = 0;
             }
-            tmpInt = tmp;
-            keyArray.Add(tmp);
+            beforeKey = nowKey;
+            keyArray.Add(nowKey);
 
             GameObject key;
 
@@ -1306,8 +1306,8 @@ public class M_InfinityUIManager : MonoBehaviour {
             key.transform.SetSiblingIndex(0);
             Transform keyBG = key.transform.GetChild(0);
             if (isFirst)
-                keyBG.position = new Vector3(SettingVar.keyBoxWidthGap * 0.5f * ((tmp) * 2), SettingVar.keyBoxHeightGap * createCount - SettingVar.keyBoxHeightToBottom, 0);
-            else keyBG.position = new Vector3(SettingVar.keyBoxWidthGap * 0.5f * ((tmp) * 2), keyBoxList[keyBoxList.Count - 1].transform.position.y + SettingVar.keyBoxHeightGap - SettingVar.keyBoxHeightToBottom, 0);
+                keyBG.position = new Vector3(SettingVar.keyBoxWidthGap * 0.5f * ((nowKey) * 2), SettingVar.keyBoxHeightGap * createCount - SettingVar.keyBoxHeightToBottom, 0);
+            else keyBG.position = new Vector3(SettingVar.keyBoxWidthGap * 0.5f * ((nowKey) * 2), keyBoxList[keyBoxList.Count - 1].transform.position.y + SettingVar.keyBoxHeightGap - SettingVar.keyBoxHeightToBottom, 0);
 
             //슈퍼 키 스프라이트를 만들어준다.
             /// -1이 리턴되면 무조건 일반{색}키 스프라이트로
@@ -1328,7 +1328,7 @@ public class M_InfinityUIManager : MonoBehaviour {
             }
             else
             {
-                keyBG.GetComponent<Image>().sprite = keyBoxSprite[tmp];
+                keyBG.GetComponent<Image>().sprite = keyBoxSprite[nowKey];
                 keyIndexArray[keyIndexArray.Count - 1] = 0;
             }
             
