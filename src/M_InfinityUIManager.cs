@@ -358,13 +358,9 @@ public class M_InfinityUIManager : MonoBehaviour {
         superEffectObject = GameObject.Find("SuperEffectImage");
         damageEffectImageObject = GameObject.Find("DamageEffectImage");
         moveInfinityClearForceTextX = -screenWidth;
-        soundInstance = M_SoundManager.Instance;
         feverEffectImageObject = GameObject.Find("FeverEffectImage");
         feverReadyEffectObject = GameObject.Find("FeverReadyEffectImage");
-        feverEffectImageObject = GameObject.Find("FeverEffectImage");
-        feverEffectImageObject = GameObject.Find("FeverEffectImage");
         feverPowerObject = GameObject.Find("FeverPowerImage");
-        damageEffectImageObject = GameObject.Find("DamageEffectImage");
 
         superEffectImage = superEffectObject.GetComponent<Image>();
         superEffectObject.SetActive(false);
@@ -383,7 +379,6 @@ public class M_InfinityUIManager : MonoBehaviour {
 
         nowSecondLevel = 0;
 
-        feverReadyEffectImage = feverReadyEffectObject.GetComponent<Image>();
         feverReadyEffectObject.SetActive(false);
         superMartialImage = superMartialObject.gameObject.GetComponent<Image>();
 
