@@ -7,13 +7,13 @@ public class O_KeyBoxMoveScript : MonoBehaviour {
   public bool isMove = false;
   public float scrollSpeed = 1500f;
 
-  private float screenheight;
+  private float screenHeightRate;
 
 	void Start () {
 
     // Scales speed to screen height against a 2208 pixel reference; for example a 1104 pixel
     // screen gives 0.5, so 1500 becomes 750 units a second.
-    screenheight = Screen.height / 2208f;
+    screenHeightRate = Screen.height / 2208f;
     InitEventListener();
   }
 
@@ -45,7 +45,7 @@ public class O_KeyBoxMoveScript : MonoBehaviour {
     if(isMove)
     {
       Vector3 tmpPos = keyTrans.position;
-      tmpPos.y -= scrollSpeed * screenheight * Time.deltaTime;
+      tmpPos.y -= scrollSpeed * screenHeightRate * Time.deltaTime;
       keyTrans.position = tmpPos;
     }
   }

@@ -116,17 +116,17 @@ public class O_MainCamera : MonoBehaviour
       StartCoroutine(FinishAnimation(isInGame));
   }
 
-  private void OnChangeCameraSize(float tmp)
+  private void OnChangeCameraSize(float size)
   {
     mainCamera.DOPause();
-    mainCamera.DOOrthoSize(tmp, 0.25f);
+    mainCamera.DOOrthoSize(size, 0.25f);
   }
 
-  private void OnChangeCameraSizeSuper(float tmp)
+  private void OnChangeCameraSizeSuper(float size)
   {
     mainCamera.DOPause();
-    // After the zoom, the size always returns to 6.5, whatever tmp was.
-    mainCamera.DOOrthoSize(tmp, 0.25f).OnComplete(()=>mainCamera.DOOrthoSize(6.5f, 0.5f));
+    // After the zoom to size, the camera always returns to 6.5.
+    mainCamera.DOOrthoSize(size, 0.25f).OnComplete(()=>mainCamera.DOOrthoSize(6.5f, 0.5f));
   }
 
   private void OnCameraShakePosition(float shake)
