@@ -378,7 +378,7 @@ public class M_ThirdPartyManager : MonoBehaviour
 
     void VideoAvailabilityChangedEvent(bool available)
     {
-        bool isVideoAvailable = available;
+
     }
 
     void RewardedVideoAdRewardedEvent(SupersonicPlacement placement)
